@@ -1,0 +1,7 @@
+/// <summary>
+/// Fade direction of a UnitGenerator beam.
+/// </summary>
+public enum Fade_Type {
+	In,
+	Out
+}
