@@ -92,7 +92,7 @@ public class Trail : MonoBehaviour
 
 	public void UpdateBillboard()
 	{
-		if(m_typeBillboard != Billboard_Type.No)
+		if(m_typeBillboard != Billboard_Type.None)
 		{
 			Vector3 vCameraDir = Vector3.Normalize(m_Camera.position - m_transform.position);
 			if(m_typeBillboard == Billboard_Type.Y_Billboard) // this trail orientate Z axis in its local space to camera

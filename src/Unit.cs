@@ -9,7 +9,8 @@ public enum Orientation_Type {
 	FixedAngle,
 	Random,
 	TowardsPlayer,
-	Angle
+	Angle,
+	WorldSpace
 };
 
 public enum Size_Type {

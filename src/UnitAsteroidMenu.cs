@@ -224,7 +224,7 @@ public class UnitAsteroidMenu : Unit
             }
         }
 
-        if (m_GlowType != Billboard_Type.Off)
+        if (m_GlowType != Billboard_Type.None)
         {
             Vector3 dir = m_camera.position - m_rigidbody.position;
             Vector3 normdir = Vector3.Normalize(dir);

@@ -52,14 +52,14 @@ public class UnitCannon : Unit
 
     public void FixedUpdate(){
         //glow
-        if (m_GlowType != Billboard_Type.Off)
+        if (m_GlowType != Billboard_Type.None)
         {
             // The glow shrinks 10% per physics step. Starting from x = 1.5, it drops below 0.1
             // after 26 steps and is switched off.
             m_GlowScale *= 0.9f;
             if (m_GlowScale.x < 0.1f)
             {
-                m_GlowType = Billboard_Type.Off;
+                m_GlowType = Billboard_Type.None;
             }
         }
 

@@ -71,14 +71,14 @@ public class UnitRaven2 : Unit
     public void FixedUpdate()
     {
 
-        if (m_GlowType != Billboard_Type.Off)
+        if (m_GlowType != Billboard_Type.None)
         {
             // Shrinks by 25% per physics step. From a scale of 1 it falls below 0.1 after 9 steps,
             // and then the glow switches off.
             m_GlowScale *= 0.75f;
             if (m_GlowScale.x < 0.1f)
             {
-                m_GlowType = Billboard_Type.Off;
+                m_GlowType = Billboard_Type.None;
             }
         }
 

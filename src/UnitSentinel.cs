@@ -139,7 +139,7 @@ public class UnitSentinel : Unit
         }
 
 
-        if (m_GlowType != Billboard_Type.Off)
+        if (m_GlowType != Billboard_Type.None)
         {
             Vector3 vCentertoCam = Unit.m_camera.position - m_transform.position;
             Vector3 vDir = Vector3.Normalize(vCentertoCam);
