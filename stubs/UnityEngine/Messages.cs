@@ -24,10 +24,14 @@ namespace UnityEngine
 			return s_cache[(type, name)] = list.ToArray();
 		}
 
+		static readonly Dictionary<(Type, string, int), MethodInfo> s_found = new Dictionary<(Type, string, int), MethodInfo>();
+
 		internal static MethodInfo FindMethod(Type type, string name, int args)
 		{
-			foreach (MethodInfo m in Methods(type, name)) if (m.GetParameters().Length == args) return m;
-			return null;
+			MethodInfo found;
+			if (s_found.TryGetValue((type, name, args), out found)) return found;
+			found = Array.Find(Methods(type, name), m => m.GetParameters().Length == args);
+			return s_found[(type, name, args)] = found;
 		}
 
 		// Calls the method on one script; false when it has none of that name.
