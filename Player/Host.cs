@@ -135,7 +135,7 @@ public sealed class Host
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(GUITexture)))
 		{
 			GUITexture g = (GUITexture)o;
-			if (g.enabled && g.color.a > 0.004f) m_out.WriteLine("texture " + g.name + " alpha " + g.color.a.ToString("0.00", CultureInfo.InvariantCulture));
+			if (g.enabled && g.color.a > 0.004f) m_out.WriteLine("texture " + g.name + (g.texture ? " " + g.texture.name : "") + " alpha " + g.color.a.ToString("0.00", CultureInfo.InvariantCulture));
 		}
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(GUIText)))
 		{

@@ -8,6 +8,13 @@ public static partial class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("Splash", Splash);
+		// Build index = startLevel: levels 1, 3, 4 and 5; 2 (ICE) is routed to "Loading_LT".
+		Engine.RegisterScene("Level1", Level);
+		Engine.RegisterScene("Loading_LT", LoadingLT);
+		Engine.RegisterScene("Level3", Level);
+		Engine.RegisterScene("Level4", Level);
+		Engine.RegisterScene("Level5", Level);
+		Engine.RegisterScene("Loading", Loading);
 	}
 
 	// A new object under parent (at its origin), with the components of the given types.

@@ -185,7 +185,7 @@ public class MenuManager : MonoBehaviour {
     }
 
     IEnumerator StartGameSeq() {
-        m_SceneCamera.SendMessage("FadeOut", 1.0d);
+        m_SceneCamera.SendMessage("FadeOut", 1.0f);
 
         // WaitForSeconds uses scaled time, so this wait only ends while Time.timeScale is above
         // zero. The extra 0.1 s lets the 1.0 s fade finish before the scene changes.

@@ -34,14 +34,23 @@ namespace UnityEngine
 		public static void RegisterScene(string name, Action build) { s_scenes.Add(new KeyValuePair<string, Action>(name, build)); }
 		public static IEnumerable<GameObject> Objects { get { return AllObjects(); } }
 
+		/// <summary>Makes go and its children a prefab: an asset that never wakes and is never found, only copied.</summary>
+		public static GameObject MakePrefab(GameObject go)
+		{
+			go.m_prefab = true;
+			foreach (Transform child in go.transform.m_children) MakePrefab(child.gameObject);
+			return go;
+		}
+
 		/// <summary>Clears every object, scene, preference cache and clock, for a new run.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects) go.m_destroyed = true;
+			foreach (GameObject go in s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
 			s_objects.Clear(); s_scripts.Clear(); s_destroy.Clear(); s_scenes.Clear(); Log.Clear();
 			s_pendingLoad = null; s_deferred = 0; Frame = 0; CurrentScene = 0;
 			QuitRequested = false; OnLog = null;
 			Time.Reset();
+			Random.seed = 0;
 			Input.Reset();
 			Application.Reset();
 			PlayerPrefs.Reload();

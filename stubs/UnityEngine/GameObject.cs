@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's GameObject, with the Unity 3 per-object `active` flag: an object
-// is active by its own flag alone, whatever its parent's is.
+// is active by its own flag alone, whatever its parent's is. A prefab (Engine.MakePrefab) is never
+// active, and its copies come out with its own flags.
 using System;
 using System.Collections.Generic;
 
@@ -10,6 +11,7 @@ namespace UnityEngine
 		internal readonly List<Component> m_components = new List<Component>();
 		internal bool m_active = true;
 		internal bool m_keepOnLoad;
+		internal bool m_prefab;
 		internal int m_scene;
 		Transform m_transform;
 
@@ -54,7 +56,7 @@ namespace UnityEngine
 
 		public bool active
 		{
-			get { return m_active && !m_destroyed; }
+			get { return m_active && !m_destroyed && !m_prefab; }
 			set
 			{
 				if (m_active == value || m_destroyed) return;

@@ -110,6 +110,7 @@ namespace UnityEngine
 				if (c is Transform || c.m_destroyed) continue;
 				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
 				copy.Attach(cc);
+				Engine.Added(cc);
 				map[c] = cc;
 			}
 			foreach (Transform child in source.transform.m_children)
