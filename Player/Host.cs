@@ -34,7 +34,8 @@ public sealed class Host
 			case "mouseup": Input.SetMouseButton(w.Length > 1 ? int.Parse(w[1]) : 0, false); break;
 			case "click":
 				Vector2 at;
-				if (w.Length == 3) at = new Vector2(Num(w[1]), Num(w[2]));
+				float x, y;
+				if (w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) at = new Vector2(x, y);
 				else if (!FindButton(string.Join(" ", w, 1, w.Length - 1), out at)) { m_out.WriteLine("? no button " + w[1]); return; }
 				Click(at);
 				break;

@@ -117,6 +117,7 @@ public static partial class Scenes
 		cam.orthographic = true; cam.orthographicSize = 4; cam.depth = 1; cam.cullingMask = 1 << HudLayer; cam.clearFlags = CameraClearFlags.Depth;
 		Transform gui = Obj("GUI", guiCamera.transform).transform;
 		Transform mult = HudIcon("guiMultiplierVal", gui, 0, 3.5f, false).transform;
+		mult.gameObject.AddComponent<MeshRenderer>().sharedMaterial = s_mat;
 		mult.gameObject.AddComponent<MultiplierFX>();
 		HudNumber("guiScore", mult, 4, 3.5f);
 		HudNumber("guiLives", HudIcon("guiShips", mult, -3, 3.5f, false).transform, -2.5f, 3.5f);

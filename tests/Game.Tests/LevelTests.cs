@@ -19,6 +19,11 @@ public class LevelTests
 	}
 
 	static PlayerSpaceship Ship { get { return (PlayerSpaceship)Object.FindObjectOfType(typeof(PlayerSpaceship)); } }
+	static int Number(string screen, string name)
+	{
+		string line = screen.Split('\n').First(l => l.StartsWith("number " + name + ": "));
+		return int.Parse(line.Substring(line.IndexOf(": ") + 2));
+	}
 	static void NoErrors() { Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception") || l.Contains("Error")); }
 
 	[Fact]
@@ -52,5 +57,121 @@ public class LevelTests
 		Assert.Equal(25, ship.magnitude, 1);
 		Assert.True(ship.z < 20, "the ship went round");
 		Assert.True(Vector3.Dot(ship.normalized, camera.normalized) > 0.98f, "the camera is over the ship");
+	}
+
+	[Fact]
+	public void EachWeaponFiresAndFire3OrTheIconsSwitchThem()
+	{
+		Assert.True(Number(Play(Desktop, 1, 1, "wait 3", "axis Vertical1 1", "wait 5", "screen"), "guiScore") > 0, "shots hit");
+		string[] next = { "guiW_Minigun", "guiW_Bouncer", "guiW_Laser" };
+		for (int w = 0; w < 3; w++)
+		{
+			int fired = TrailLT.m_nFired;
+			Assert.Contains("button " + next[w] + " at", Run.Then("wait 1", "screen"));
+			Assert.True(TrailLT.m_nFired > fired, Ship.m_Weapons[w].name + " fires");
+			Run.Then(w == 0 ? "tap Fire3" : "click " + next[w]);
+			Assert.Equal((w + 1) % 3, Ship.m_nCurrentWeapon);
+		}
+	}
+
+	[Fact]
+	public void TheRightStickFiresOnThePhone()
+	{
+		Play(new string[0], 1, 1, "wait 4", "touch 2 760 160", "drag 2 760 260", "wait 1");
+		Assert.True(TrailLT.m_nFired > 3);
+	}
+
+	[Fact]
+	public void UnitsLandAndDieAndTheScoreAndTheMultiplierGaugeShow()
+	{
+		Play(Desktop, 1, 1, "wait 2");
+		Assert.Equal(4, Object.FindObjectsOfType(typeof(UnitAsteroid)).Length);
+		Material gauge = GameObject.Find("guiMultiplierVal").renderer.material;
+		Assert.Contains("number guiScore: 400", Run.Then("wait 2.5", "tap Jump", "wait 0.5", "screen"));
+		Assert.Empty(Object.FindObjectsOfType(typeof(UnitAsteroid)));
+		Assert.True(gauge.GetFloat("_Cutoff") < 1, "the gauge fills");
+		float fill = gauge.GetFloat("_Cutoff");
+		Run.Then("wait 5");
+		Assert.True(gauge.GetFloat("_Cutoff") > fill, "the gauge cools");
+		Assert.Contains(Object.FindObjectsOfType(typeof(Unit)), u => u is UnitBomber);
+	}
+
+	[Fact]
+	public void TheScoreIsTimesTheMultiplierLevel()
+	{
+		Play(Desktop, 1, 1, "wait 4.5");
+		SceneServer.GetInstance().UpdateMultiplier(10000, 1);
+		Assert.Contains("number guiMultiplier: 2", Run.Then("wait 0.1", "screen"));
+		// four asteroids at 100 each, each times the level reached when it dies (2 or more)
+		Assert.True(Number(Run.Then("tap Jump", "wait 0.5", "screen"), "guiScore") >= 800);
+	}
+
+	[Fact]
+	public void ThePhaseEndsWithItsStatsAndBackStartsTheNext()
+	{
+		string stats = Play(Desktop, 1, 1, "wait 4", "tap Jump", "wait 5", "tap Jump", "wait 10", "screen");
+		Assert.Contains("text Line1: LIVES 3 * 500", stats);
+		Assert.Contains("text Val1: 1500", stats);
+		Assert.Contains("button Back \"CONTINUE\"", stats);
+		Assert.Contains("texture guiStart Phase 2", Run.Then("click Back", "wait 1", "screen"));
+		Assert.Equal(2, PlayerPrefs.GetInt("gameActivePhase"));
+	}
+
+	[Fact]
+	public void TheLastPhaseSavesTheUnlockAndLoadsTheNextLevel()
+	{
+		Play(Desktop, 3, 2, "wait 4", "tap Jump", "wait 5", "tap Jump", "wait 8", "click Back", "wait 0.5");
+		Assert.Equal(4, PlayerPrefs.GetInt("unlockedLevel"));
+		Assert.Equal(4, PlayerPrefs.GetInt("startLevel"));
+		Assert.Contains("texture guiStart Phase 1", Run.Then("wait 1", "screen"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void F4ReturnOrTheMenuIconPauseAndBackResumes()
+	{
+		Play(Desktop, 1, 1, "wait 4.5");
+		foreach (string pause in new[] { "tap F4", "tap Return", "click guiMenu" })
+		{
+			Assert.Contains("button OPTIONS", Run.Then(pause, "wait 1", "screen"));
+			Assert.Equal(0, Time.timeScale);
+			Run.Then("click Back", "wait 1.5");
+			Assert.Equal(1, Time.timeScale);
+		}
+		Play(new string[0], 1, 1, "wait 4.5", "click guiMenu", "wait 0.5");
+		Assert.Equal(0, Time.timeScale);
+	}
+
+	[Fact]
+	public void OptionsChangedInGameTakeEffect()
+	{
+		Play(Desktop, 1, 1, "wait 4.5", "tap F4", "wait 0.5", "click OPTIONS", "wait 1", "click SKYBOX OFF", "click AUTOCHANGE OFF", "wait 0.1");
+		Assert.Equal(CameraClearFlags.SolidColor, Camera.main.clearFlags);
+		SceneServer.GetInstance().UpgradeMinigun();
+		Assert.Equal(0, Ship.m_nCurrentWeapon);
+		Run.Then("click SKYBOX ON", "click AUTOCHANGE ON", "wait 0.1");
+		Assert.Equal(CameraClearFlags.Skybox, Camera.main.clearFlags);
+		SceneServer.GetInstance().UpgradeMinigun();
+		Assert.Equal(1, Ship.m_nCurrentWeapon);
+	}
+
+	[Fact]
+	public void EscapeOpensTheQuitPageAndMainMenuLeavesTheLevel()
+	{
+		Assert.Contains("button QUIT", Play(Desktop, 1, 1, "wait 4.5", "tap Escape", "wait 0.5", "screen"));
+		Run.Then("click MAIN MENU", "wait 0.5");
+		Assert.Equal(0, PlayerPrefs.GetInt("startLevel"));
+		Assert.Contains(Engine.Log, l => l.Contains("Menu_LT"));
+	}
+
+	[Fact]
+	public void CasualPlaysTheHardCorePhasesWithTheHardCoreGuns()
+	{
+		Play(Desktop, 1, 1, "wait 0.1");
+		PlayerPrefs.SetInt("gameMode", (int)Game_Mode.Casual);
+		Application.LoadLevel("Loading");
+		Run.Then("wait 1");
+		Assert.Equal(Game_Mode.HardCore, ((Phase)GameObject.Find("Phase1").GetComponents(typeof(Phase)).Single(p => ((Phase)p).enabled)).m_GameMode);
+		Assert.Equal("LaserHC", Ship.m_Weapons[0].name);
 	}
 }
