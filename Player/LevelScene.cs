@@ -100,10 +100,10 @@ public static partial class Scenes
 		UnitAsteroid asteroid = UnitPrefab<UnitAsteroid>("Asteroid", 20, 100);
 		UnitAsteroid asteroidSpr = UnitPrefab<UnitAsteroidSpr>("AsteroidSpr", 20, 100);
 		asteroid.m_ChildrenAsteroid = asteroidSpr.m_ChildrenAsteroid = new Transform[0];
-		AddPhase(root.transform, powerups,
+		AddPhase(root.transform, powerups, null,
 			Wave(Spawner(asteroid, 3, true), Spawner(asteroidSpr, 1, false)),
 			Wave(Spawner(bomber, 1, false), Spawner(UnitPrefab<UnitCannon>("Cannon", 30, 300, enemyGun), 1, false), Spawner(mine, 1, false)));
-		AddPhase(root.transform, powerups,
+		AddPhase(root.transform, powerups, Wave(Spawner(life, 1, false), Spawner(gun, 1, false)),
 			Wave(Spawner(UnitPrefab<UnitRaven2>("Raven", 30, 400, enemyGun), 1, true), Spawner(UnitPrefab<UnitSentinel>("Sentinel", 30, 400, enemyGun), 1, false)),
 			Wave(Spawner(generator, 2, false), Spawner(asteroid, 2, false)));
 	}
@@ -238,8 +238,9 @@ public static partial class Scenes
 	}
 
 	// A phase under the scene server, with one Phase per mode it serves: its waves, each killed
-	// wave starting the next, and "Finish" after the last.
-	static void AddPhase(Transform root, Powerup[] powerups, params WaveAttributes[] waves)
+	// wave starting the next, and "Finish" after the last. Supplies (powerups to pick up, which
+	// never count as killed) come with the second wave and leave with the phase.
+	static void AddPhase(Transform root, Powerup[] powerups, WaveAttributes supplies, params WaveAttributes[] waves)
 	{
 		GameObject go = Obj("Phase" + (root.childCount + 1), root);
 		GameObject finish = Obj("Finish", null, typeof(FinishLevel));
@@ -248,6 +249,11 @@ public static partial class Scenes
 		{
 			waves[i].transform.parent = go.transform;
 			waves[i].m_ActivateOnKillAll = new[] { i + 1 < waves.Length ? waves[i + 1].gameObject : finish };
+		}
+		if (supplies)
+		{
+			supplies.transform.parent = go.transform;
+			waves[0].m_ActivateOnKillAll = new[] { waves[1].gameObject, supplies.gameObject };
 		}
 		finish.transform.parent = go.transform;
 		foreach (Game_Mode mode in new[] { Game_Mode.ArcadeHard, Game_Mode.Training, Game_Mode.HardCore })

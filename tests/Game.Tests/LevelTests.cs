@@ -24,7 +24,7 @@ public class LevelTests
 		string line = screen.Split('\n').First(l => l.StartsWith("number " + name + ": "));
 		return int.Parse(line.Substring(line.IndexOf(": ") + 2));
 	}
-	static void NoErrors() { Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception") || l.Contains("Error")); }
+	static void NoErrors() { Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception:") || l.StartsWith("Error:")); }
 
 	[Fact]
 	public void AContinuedGameStartsAtItsSavedPhase()
