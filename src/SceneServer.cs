@@ -2402,6 +2402,7 @@ public class SceneServer : MonoBehaviour {
 		m_pPlayer.UnPauseGame();
 		m_GUI.gameObject.SetActiveRecursively(false);
 		PlayerSpaceship.m_bMenu = true;
+		m_bShowRanking = false; // the next ranking answer would show the HUD over the game over page
 		
 		UpdateHighScore();
 		

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net.Http;
 using UnityEngine;
 using Xunit;
@@ -7,22 +8,81 @@ public class ScoreTests
 {
 	static string Get(ScoreServer server, string page) { return new HttpClient().GetStringAsync(server.Url + "/" + page).Result; }
 
+	// A server that holds the uploads "name|score|game|id".
+	static ScoreServer Server(params string[] uploads)
+	{
+		ScoreServer server = new ScoreServer(0);
+		foreach (string[] f in uploads.Select(u => u.Split('|')))
+			Get(server, "upload_hiscore.php?playerName=" + WWW.EscapeURL(f[0]) + "&score=" + f[1] + "&crc=x&game=" + f[2] + "&id=" + f[3]);
+		return server;
+	}
+
+	// A saved ArcadeHard game of "Ann B" on the desktop, loaded after the splash as the menu's
+	// Start loads it, with the game pointed at the server.
+	static string Level(ScoreServer server, int lives, int score, params string[] commands)
+	{
+		Run.Play(new[] { "--platform", "desktop", "--scores", server.Url }, "wait 0.1");
+		foreach (var p in new[] { ("gameMode", 0), ("startLevel", 1), ("gameActivePhase", 1), ("gameLifes", lives), ("gameNukes", 3), ("gameScore", score), ("gameMinigunLvl", -1), ("gameBouncerLvl", -1), ("gameCannonLvl", -1) })
+			PlayerPrefs.SetInt(p.Item1, p.Item2);
+		PlayerPrefs.SetString("playerName", "Ann B");
+		Application.LoadLevel("Loading");
+		return Run.Then(commands);
+	}
+
 	[Fact]
 	public void TheServerRanksEachIdsBestAndHashesItsAnswer()
 	{
-		ScoreServer server = new ScoreServer(0);
+		ScoreServer server = Server("Ann B|500|1|a", "Cid|700|1|c", "Ann B|900|1|a", "Dee|900|1|d", "Eve|50|2|e");
 		try
 		{
-			foreach (string up in new[] { "Ann B|500|a", "Cid|700|c", "Ann B|900|a", "Dee|900|d", "Eve|50|e" })
-			{
-				string[] f = up.Split('|');
-				Get(server, "upload_hiscore.php?playerName=" + WWW.EscapeURL(f[0]) + "&score=" + f[1] + "&crc=x&game=" + (f[2] == "e" ? 2 : 1) + "&id=" + f[2]);
-			}
 			Assert.Equal("3", Get(server, "rankingpos1.php?score=800&game=1"));
 			string[] answer = Get(server, "hiscore1.php?playerName=Cid&score=0&crc=x&game=1&id=c").Split('\n', 2);
 			Assert.Equal("Cid\n3\n700\n3\nAnn B\n900\nDee\n900\nCid\n700", answer[1]);
 			Assert.Equal(System.Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.ASCII.GetBytes(answer[1]))), answer[0]);
 			Assert.StartsWith("Zed\n4\n0\n", Get(server, "hiscore1.php?playerName=Zed&score=0&crc=x&game=1&id=z").Split('\n', 2)[1]);
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void APhaseEndUploadsTheScoreWithItsBonus()
+	{
+		ScoreServer server = Server();
+		try
+		{
+			Assert.Contains("button Back \"CONTINUE\"", Level(server, 3, 0, "wait 4", "tap Jump", "wait 5", "tap Jump", "wait 10", "screen"));
+			ScoreServer.Upload up = Assert.Single(server.Uploads);
+			Assert.Equal(("Ann B", PlayerPrefs.GetInt("gameScore"), 0, "0"), (up.Name, up.Score, up.Game, up.Id));
+			Assert.True(up.Score > 1500, "the score and the bonus");
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void AGameOverUploadsTheScore()
+	{
+		ScoreServer server = Server();
+		try
+		{
+			// With no lives left and the start boost spent, the units kill the ship.
+			string screen = Level(server, 0, 250, "wait 4.5", "tap Fire2", "wait 40", "screen");
+			Assert.Contains("text GameOverText: GAME OVER", screen);
+			Assert.Contains("text ScoreVal: " + server.Uploads[0].Score + "\n", screen);
+			Assert.Equal("Ann B", server.Uploads[0].Name);
+			Assert.DoesNotContain("guiRankingPos", screen);
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void TheRankingHudShowsTheRankOfTheCurrentScore()
+	{
+		ScoreServer server = Server("Bob|100|0|b", "Cid|200|0|c", "Dee|300|0|d", "Eve|900|4|e");
+		try
+		{
+			string screen = Level(server, 3, 250, "wait 21", "screen");
+			Assert.Contains("number guiScore: 250", screen);
+			Assert.Contains("number guiRankingPos: 2", screen);
 		}
 		finally { server.Stop(); }
 	}
