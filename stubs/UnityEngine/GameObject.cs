@@ -65,11 +65,13 @@ namespace UnityEngine
 			}
 		}
 
+		// Children first, then this object, as Unity 3 does: a parent's OnEnable finds its children
+		// already active.
 		public void SetActiveRecursively(bool state)
 		{
-			active = state;
 			foreach (Transform child in transform.m_children.ToArray())
 				if (!child.m_destroyed) child.gameObject.SetActiveRecursively(state);
+			active = state;
 		}
 
 		public bool CompareTag(string t) { return tag == t; }
