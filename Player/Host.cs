@@ -81,20 +81,23 @@ public sealed class Host
 		Input.SetMouseButton(0, false); Engine.Step();
 	}
 
-	// Every active collider that a camera sees, with its name, its label and its screen point.
+	// Every active collider without a rigidbody (bodies, such as units, are no buttons) that a camera
+	// sees, with its name, its label (and "(on)" for a chosen option) and its screen point.
 	static List<KeyValuePair<string, Vector2>> Buttons()
 	{
 		List<KeyValuePair<string, Vector2>> found = new List<KeyValuePair<string, Vector2>>();
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Collider)))
 		{
 			Collider c = (Collider)o;
-			if (!c.enabled) continue;
+			if (!c.enabled || c.rigidbody) continue;
 			Camera cam = CameraFor(c.gameObject.layer);
 			if (cam == null) continue;
 			Vector3 p = cam.WorldToScreenPoint(c.transform.position);
 			if (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > UnityEngine.Screen.width || p.y > UnityEngine.Screen.height) continue;
 			string label = Label(c.transform);
-			found.Add(new KeyValuePair<string, Vector2>(c.name + (label != null ? " \"" + label + "\"" : ""), new Vector2(p.x, p.y)));
+			MenuButton b = c.GetComponent<MenuButton>();
+			bool on = b && b.m_type == ButtonType.Option && !(b is MenuButtonSlider) && b.m_layers[3].active;
+			found.Add(new KeyValuePair<string, Vector2>(c.name + (label != null ? " \"" + label + "\"" : "") + (on ? " (on)" : ""), new Vector2(p.x, p.y)));
 		}
 		return found;
 	}
@@ -121,7 +124,7 @@ public sealed class Host
 	static bool FindButton(string name, out Vector2 at)
 	{
 		foreach (KeyValuePair<string, Vector2> b in Buttons())
-			if (b.Key == name || b.Key.StartsWith(name + " \"") || b.Key.EndsWith("\"" + name + "\""))
+			if (b.Key == name || b.Key.StartsWith(name + " \"") || b.Key.Contains("\"" + name + "\""))
 			{
 				at = b.Value;
 				return true;

@@ -15,6 +15,8 @@ public static partial class Scenes
 		Engine.RegisterScene("Level4", Level);
 		Engine.RegisterScene("Level5", Level);
 		Engine.RegisterScene("Loading", Loading);
+		Engine.RegisterScene("Menu_LT", Menu);
+		Engine.RegisterScene("Menu_new", Menu);
 	}
 
 	// A new object under parent (at its origin), with the components of the given types.

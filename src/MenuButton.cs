@@ -51,11 +51,11 @@ public class MenuButton : MonoBehaviour {           // el botón de menú en sí
 
     void OnEnable() {
         m_bVisible = true;
-        if(m_Show == ShowFlag.iOS) {
+        if(m_Show == ShowFlag.iOS && Application.platform != RuntimePlatform.IPhonePlayer) {
             Hide();
             gameObject.SetActiveRecursively(false);
             return;
-        } else if(m_Show == ShowFlag.Desktop) {
+        } else if(m_Show == ShowFlag.Desktop && (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)) {
             Hide();
             gameObject.SetActiveRecursively(false);
             return;

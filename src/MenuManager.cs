@@ -314,10 +314,9 @@ public class MenuManager : MonoBehaviour {
         if(!m_bActive) {
 
             if(!m_Loading) {
-                // While the menu is hidden in the menu scene, any touch or the Menu or Return key
-                // forces the main menu. This replaces a pending start screen even during a fade
-                // in, but the camera is only moved back when no fade is running.
-                if(Input.GetMouseButton(0) || Input.GetKeyDown(KeyCode.Menu) || Input.GetKeyDown(KeyCode.Return)) {
+                // While the menu is hidden in the menu scene and no start screen is fading in, any
+                // touch or the Menu or Return key opens the main menu.
+                if(!m_bFadeIn && (Input.GetMouseButton(0) || Input.GetKeyDown(KeyCode.Menu) || Input.GetKeyDown(KeyCode.Return))) {
                     m_typeStartMenu = MenuStartType.Main;
 
                     if(!m_bFadeIn) {

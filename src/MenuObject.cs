@@ -337,10 +337,10 @@ public class MenuObject : MonoBehaviour
         } 
         if( btn.m_type==ButtonType.StartGame ) {
           int nLimit = 1;
-          if( MenuManager.m_nGameMode==2 ) {
+          if( MenuManager.m_nGameMode==(int)Game_Mode.Casual ) {
             nLimit = PlayerPrefs.GetInt("unlockedLevelCasual");
           }
-          else if( MenuManager.m_nGameMode==3 ) {
+          else if( MenuManager.m_nGameMode==(int)Game_Mode.HardCore ) {
             nLimit = Mathf.Max( PlayerPrefs.GetInt("unlockedLevelCasual"), PlayerPrefs.GetInt("unlockedLevel") );
           }
           else {

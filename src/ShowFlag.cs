@@ -1,5 +1,5 @@
 /// <summary>
-/// Where a MenuButton is shown; iOS and Desktop buttons are hidden in this build.
+/// Where a MenuButton is shown: everywhere, on the iPhone only, or off the phones only.
 /// </summary>
 public enum ShowFlag {
 	Always = 0,

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Menu-screen asteroid with the same orbit motion. It does its own setup, gentler spin (±2), no
 /// scene speed multiplier and no splitting.
 /// </summary>
-[RequireComponent(typeof(UnitAsteroid), typeof(Rigidbody))]
+[RequireComponent(typeof(Rigidbody))]
 public class UnitAsteroidMenu : Unit
 {
     //spawn parameters

@@ -15,9 +15,8 @@ public class SplashTests
 		Assert.Contains("i\toptionGuiMode\t0", prefs);
 		Assert.Contains("i\tgameVersion\t2", prefs);
 		Assert.Contains("i\toptionAutopause\t0", prefs);
-		Assert.DoesNotContain(Engine.Log, l => l.Contains("Menu_LT"));
-		Run.Then("wait 0.3");
-		Assert.Contains(Engine.Log, l => l.Contains("Level 'Menu_LT' (-1) couldn't be loaded"));
+		Assert.Contains("scene Splash", Run.Then("screen"));
+		Assert.Contains("scene Menu_LT", Run.Then("wait 0.3", "screen"));
 	}
 
 	[Fact]
