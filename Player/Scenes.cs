@@ -17,6 +17,7 @@ public static partial class Scenes
 		Engine.RegisterScene("Loading", Loading);
 		Engine.RegisterScene("Menu_LT", Menu);
 		Engine.RegisterScene("Menu_new", Menu);
+		Engine.RegisterScene("Congratulations_ICE", CongratulationsICE);
 	}
 
 	// A new object under parent (at its origin), with the components of the given types.

@@ -5,11 +5,11 @@ using Xunit;
 /// <summary>Playing a level: "Loading" loads it by startLevel; phases, HUD, score, menus.</summary>
 public class LevelTests
 {
-	static readonly string[] Desktop = { "--platform", "desktop" };
+	internal static readonly string[] Desktop = { "--platform", "desktop" };
 
 	/// <summary>A saved ArcadeHard game (3 lives, 3 nukes) at a level and phase, loaded as the
 	/// menu's Start and Continue load it: the splash, then "Loading".</summary>
-	static string Play(string[] settings, int level, int phase, params string[] commands)
+	internal static string Play(string[] settings, int level, int phase, params string[] commands)
 	{
 		Run.Play(settings, "wait 0.1");
 		foreach (var p in new[] { ("gameMode", 0), ("startLevel", level), ("gameActivePhase", phase), ("gameLifes", 3), ("gameNukes", 3), ("gameMinigunLvl", -1), ("gameBouncerLvl", -1), ("gameCannonLvl", -1) })
@@ -24,7 +24,7 @@ public class LevelTests
 		string line = screen.Split('\n').First(l => l.StartsWith("number " + name + ": "));
 		return int.Parse(line.Substring(line.IndexOf(": ") + 2));
 	}
-	static void NoErrors() { Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception:") || l.StartsWith("Error:")); }
+	internal static void NoErrors() { Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception:") || l.StartsWith("Error:")); }
 
 	[Fact]
 	public void AContinuedGameStartsAtItsSavedPhase()

@@ -19,7 +19,7 @@ public class ScoreTests
 
 	// A saved ArcadeHard game of "Ann B" on the desktop, loaded after the splash as the menu's
 	// Start loads it, with the game pointed at the server.
-	static string Level(ScoreServer server, int lives, int score, params string[] commands)
+	internal static string Level(ScoreServer server, int lives, int score, params string[] commands)
 	{
 		Run.Play(new[] { "--platform", "desktop", "--scores", server.Url }, "wait 0.1");
 		foreach (var p in new[] { ("gameMode", 0), ("startLevel", 1), ("gameActivePhase", 1), ("gameLifes", lives), ("gameNukes", 3), ("gameScore", score), ("gameMinigunLvl", -1), ("gameBouncerLvl", -1), ("gameCannonLvl", -1) })
