@@ -110,9 +110,10 @@ public static partial class Scenes
 		Opens(MenuButtonAt(options, "3D", -1, ButtonType.Normal), stereo);
 		Opens(MenuButtonAt(options, "GAMEPLAY", -2, ButtonType.Normal), gameplay);
 
-		// The table's download is a later issue: the page only opens.
+		// The table downloads from the score server as it opens (HighscoresTable.cs).
 		MenuObject table = MenuPage("Table", root.transform, "BACK");
 		table.m_type = MenuType.HighScores;
+		HighscoresTable(table);
 		MenuObject scores = MenuPage("Highscores", root.transform, "BACK");
 		Opens(MenuButtonAt(scores, "CASUAL", 2, ButtonType.HiscoreCasual), table);
 		Opens(MenuButtonAt(scores, "ARCADE NORMAL", 1, ButtonType.HiscoreArcadeNorm), table);

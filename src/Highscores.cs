@@ -102,9 +102,6 @@ public class Highscores : MonoBehaviour {
         {
             HighScorePlayer player = GameSettings.instance.m_HighScorePlayer[i];
             HighScoreList table = GameSettings.instance.m_HighScoreList[i];
-            // m_nMode is static and ends the loop at 5, so Update shows mode 5's table until other
-            // code changes it.
-            m_nMode = i;
             if (m_Stats)
             {
                 player.m_sRankingName = PlayerPrefs.GetString("HighPlayer" + i.ToString(), "player");
@@ -125,15 +122,16 @@ public class Highscores : MonoBehaviour {
             string sNameString = PlayerPrefs.GetString("TopNames" + i.ToString(), string.Empty);
 
             char[] separator = { "\n".ToCharArray()[0] };
-            string[] namelist = sNameString.Split(separator);
+            string[] namelist = sNameString.TrimEnd(separator).Split(separator);
 
             sNameString = PlayerPrefs.GetString("TopScores" + i.ToString(), string.Empty);
 
-            string[] scorelist = sNameString.Split(separator);
+            string[] scorelist = sNameString.TrimEnd(separator).Split(separator);
 
-            // Names and scores must split into the same count, at most 100, or this mode's table
-            // is left as it was. An empty stored string splits into one empty piece, which gives
-            // element 0 a name of "" and a score of 0.
+            // The newline that ends each saved line is trimmed first. Names and scores must split
+            // into the same count, at most 100, or this mode's table is left as it was. An empty
+            // stored string splits into one empty piece, which gives element 0 a name of "" and a
+            // score of 0.
             if(namelist.Length == scorelist.Length && scorelist.Length <= 100)
             {
                 int nScore;

@@ -29,6 +29,14 @@ public class ScoreTests
 		return Run.Then(commands);
 	}
 
+	// The highscores page of the menu, after the splash and the title, with the game pointed at the server.
+	static string Highscores(ScoreServer server, params string[] settings)
+	{
+		Run.Play(settings.Concat(new[] { "--scores", server.Url }).ToArray(), "wait 0.1");
+		PlayerPrefs.SetInt("firstTimeStart", 0);
+		return Run.Then("wait 4.9", "click 480 320", "wait 1", "click HIGHSCORES", "wait 1", "screen");
+	}
+
 	[Fact]
 	public void TheServerRanksEachIdsBestAndHashesItsAnswer()
 	{
@@ -85,5 +93,42 @@ public class ScoreTests
 			Assert.Contains("number guiRankingPos: 2", screen);
 		}
 		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void EachHighscoreButtonOpensItsTableFilledFromTheServer()
+	{
+		var modes = new[] { ("CASUAL", 3), ("ARCADE NORMAL", 4), ("ARCADE HARD", 0), ("HARDCORE", 2), ("SURVIVAL", 5) };
+		ScoreServer server = Server(modes.SelectMany(m => new[] { "Top " + m.Item2 + "|100" + m.Item2 + "|" + m.Item2 + "|t", "Ann B|50" + m.Item2 + "|" + m.Item2 + "|0" }).ToArray());
+		try
+		{
+			Highscores(server);
+			foreach ((string button, int mode) in modes)
+			{
+				string table = Run.Then("click " + button, "wait 3", "screen");
+				Assert.Contains("text Player: \tAnn B\n\t2\n\t50" + mode + "\n", table);
+				Assert.Contains("text Names: Top " + mode + "\nAnn B\nPlayer\n", table);
+				Assert.Contains("text Scores: 100" + mode + "\n50" + mode + "\n0\n", table);
+				Run.Then("click Back", "wait 1");
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void WithTheServerStoppedThePageSaysSoAndShowsTheTableSavedLast()
+	{
+		ScoreServer server = Server("Bob|300|0|b", "Ann B|200|0|0");
+		Highscores(server);
+		Run.Then("click ARCADE HARD", "wait 3");
+		server.Stop();
+		string table = Highscores(server, "--prefs", Run.Prefs) + Run.Then("click ARCADE HARD", "wait 3", "screen");
+		Assert.Contains("text Message: Unable to connect\nto highscores server!", table);
+		Assert.Contains("text Player: \tAnn B\n\t2\n\t200\n", table);
+		Assert.Contains("text Names: Bob\nAnn B\nPlayer\n", table);
+		Assert.Contains("text Scores: 300\n200\n0\n", table);
+		table = Run.Then("click OK", "wait 1", "screen");
+		Assert.DoesNotContain("Unable to connect", table);
+		Assert.Contains("text Names: Bob\nAnn B\nPlayer\n", table);
 	}
 }
