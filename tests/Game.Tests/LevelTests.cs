@@ -27,12 +27,19 @@ public class LevelTests
 	internal static void NoErrors() { Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception:") || l.StartsWith("Error:")); }
 
 	[Fact]
-	public void AContinuedGameStartsAtItsSavedPhase()
+	public void ANewGameStartsFromTheMenuAndASavedOneContinuesAtItsPhase()
 	{
-		string screen = Play(new string[0], 1, 2, "wait 1", "screen");
-		Assert.Contains("texture guiStart Phase 2 alpha", screen);
-		Assert.Contains("number guiLives: 3", screen);
-		Assert.Contains("number guiNukes: 3", screen);
+		string game = Run.Play(Desktop, "wait 5.5", "click OK", "wait 1", "click PLAY", "wait 1", "click ARCADE", "wait 1", "click HARD", "wait 1", "click START", "wait 2", "screen");
+		Assert.Contains("texture guiStart Phase 1 alpha", game);
+		Assert.Contains("number guiLives: 3", game);
+		NoErrors();
+		Run.Play(new string[0], "wait 0.1");
+		foreach (var p in new[] { ("firstTimeStart", 0), ("gameMode", 0), ("startLevel", 1), ("gameActivePhase", 2), ("gameLifes", 2), ("gameNukes", 1) })
+			PlayerPrefs.SetInt(p.Item1, p.Item2);
+		game = Run.Then("wait 5.5", "click CONTINUE", "wait 2", "screen");
+		Assert.Contains("texture guiStart Phase 2 alpha", game);
+		Assert.Contains("number guiLives: 2", game);
+		Assert.Contains("number guiNukes: 1", game);
 		NoErrors();
 	}
 
@@ -75,10 +82,12 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void TheRightStickFiresOnThePhone()
+	public void TheRightStickFiresAndATapOnTheIconSwitchesOnThePhone()
 	{
-		Play(new string[0], 1, 1, "wait 4", "touch 2 760 160", "drag 2 760 260", "wait 1");
+		Play(new string[0], 1, 1, "wait 4", "touch 2 760 160", "drag 2 760 260", "wait 1", "lift 2");
 		Assert.True(TrailLT.m_nFired > 3);
+		Run.Then("click guiW_Minigun");
+		Assert.Equal(1, Ship.m_nCurrentWeapon);
 	}
 
 	[Fact]
@@ -161,7 +170,7 @@ public class LevelTests
 		Assert.Contains("button QUIT", Play(Desktop, 1, 1, "wait 4.5", "tap Escape", "wait 0.5", "screen"));
 		Run.Then("click MAIN MENU", "wait 0.5");
 		Assert.Equal(0, PlayerPrefs.GetInt("startLevel"));
-		Assert.Contains(Engine.Log, l => l.Contains("Menu_LT"));
+		Assert.Equal("Menu_LT", Application.loadedLevelName);
 	}
 
 	[Fact]
