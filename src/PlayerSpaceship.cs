@@ -347,10 +347,12 @@ public class PlayerSpaceship : MonoBehaviour
             LaunchMenu(true);
         }
 
-        // No finger on the screen requests a pause, and any touch resumes a paused game.
+        // No finger on the screen requests a pause, and any touch resumes a paused game. The
+        // desktop has no touches, so it never pauses by itself.
         if (iPhoneInput.touches.Length == 0)
         {
-            PauseGame();
+            if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
+                PauseGame();
         }
         else if (Time.timeScale < 1.0f)
         {

@@ -152,6 +152,22 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void AutoPauseHoldsThePhoneWithNoFingerDownButNotTheDesktop()
+	{
+		foreach (string[] platform in new[] { Desktop, new string[0] })
+		{
+			Play(platform, 1, 1, "wait 0.1");
+			PlayerPrefs.SetInt("optionAutopause", 1);
+			SceneServer.DetailsChanged();
+			string screen = Run.Then("wait 5", "screen");
+			Assert.Equal(platform == Desktop, Time.timeScale == 1);
+			Assert.Equal(platform != Desktop, screen.Contains("texture guiStart Paused"));
+		}
+		Run.Then("touch 1 480 320");
+		Assert.Equal(1, Time.timeScale);
+	}
+
+	[Fact]
 	public void OptionsChangedInGameTakeEffect()
 	{
 		Play(Desktop, 1, 1, "wait 4.5", "tap F4", "wait 0.5", "click OPTIONS", "wait 1", "click SKYBOX OFF", "click AUTOCHANGE OFF", "wait 0.1");
