@@ -106,6 +106,15 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void TheRavenAndTheSentinelFightTheShieldThenALife()
+	{
+		Play(Desktop, 1, 2, "wait 4");
+		Assert.All(Object.FindObjectsOfType(typeof(Unit)), u => Assert.True(((Unit)u).m_bLanded || u is Spawn));
+		Assert.Contains("number guiLives: 2", Run.Then("wait 16", "screen"));
+		Assert.False(Ship.m_bShieldActive);
+	}
+
+	[Fact]
 	public void TheScoreIsTimesTheMultiplierLevel()
 	{
 		Play(Desktop, 1, 1, "wait 4.5");
