@@ -29,7 +29,12 @@ public static partial class Scenes
 		foreach (string t in new[] { "dbg", "units", "details", "ctrls", "skip", "off" }) Obj(t, Obj("Texts", Obj("2D", null).transform).transform);
 		FXManager fx = Obj("FX", null, typeof(FXManager)).GetComponent<FXManager>();
 		fx.m_FX = new Transform[8];
-		for (int i = 0; i < fx.m_FX.Length; i++) Obj("fx", (fx.m_FX[i] = Obj("fx" + i, fx.transform).transform)).active = false;
+		for (int i = 0; i < fx.m_FX.Length; i++)
+		{
+			// A pool of one blank effect for each index launched (deaths 0 and 2, hits 6, markers 7).
+			fx.m_FX[i] = Obj("fx" + i, fx.transform).transform;
+			Obj("fx", fx.m_FX[i]).active = false;
+		}
 		LevelAttributes la = Obj("LevelAttributes", null, typeof(LevelAttributes)).GetComponent<LevelAttributes>();
 		la.orbitRadius = 25; la.spawnRadius = 40;
 		la.planet = planet.transform; la.atmosphere = atmosphere.transform; la.flareLight = sun;
