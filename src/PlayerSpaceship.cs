@@ -1189,7 +1189,7 @@ public class PlayerSpaceship : MonoBehaviour
             // itself.
             if (m_fBoostTTL > -m_fBoostExtend)
             {
-                collision.gameObject.SendMessage("ApplyDamage", m_damage, SendMessageOptions.DontRequireReceiver);
+                collision.gameObject.SendMessage("ApplyDamage", (int)m_damage, SendMessageOptions.DontRequireReceiver);
             }
             else if (m_bShieldActive || m_fShieldTTL > 0)
             {

@@ -180,7 +180,7 @@ public class Trail : MonoBehaviour
     
     void OnCollisionEnter(Collision col)
     {
-        col.gameObject.SendMessage("ApplyDamage", m_Damage, SendMessageOptions.DontRequireReceiver);
+        col.gameObject.SendMessage("ApplyDamage", (int)m_Damage, SendMessageOptions.DontRequireReceiver);
             
         // Only the first contact point drives the hit effect.
         ContactPoint contact = col.contacts[0];
@@ -240,7 +240,7 @@ public class Trail : MonoBehaviour
 	/// </summary>
 	void OnTriggerEnter(Collider col)
 	{
-		col.gameObject.SendMessage("ApplyDamage", m_Damage, SendMessageOptions.DontRequireReceiver);
+		col.gameObject.SendMessage("ApplyDamage", (int)m_Damage, SendMessageOptions.DontRequireReceiver);
 		m_nCollision++;
         if (m_nCollision >= m_weapon.m_nDestroyOnColl)
         {

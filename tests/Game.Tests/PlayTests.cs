@@ -1,0 +1,38 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 6, the rest of play: boost, nukes, powerups, enemies, fences, damage, game over, modes.</summary>
+public class PlayTests
+{
+	static readonly string[] Phone = new string[0];
+	static PlayerSpaceship Ship { get { return (PlayerSpaceship)Object.FindObjectOfType(typeof(PlayerSpaceship)); } }
+	static T[] All<T>() where T : Object { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
+	// The active children of a HUD object whose names start with prefix.
+	static string Shown(string parent, string prefix) { return string.Join(" ", GameObject.Find(parent).transform.Cast<Transform>().Where(t => t.gameObject.active && t.name.StartsWith(prefix)).Select(t => t.name)); }
+
+	[Fact]
+	public void Fire2OrTheBoostIconDashesRamsWhatItMeetsAndTheIconsRefill()
+	{
+		LevelTests.Play(LevelTests.Desktop, 1, 1, "wait 4.5", "tap Fire2", "wait 0.5");
+		Assert.True(Ship.m_collider.isTrigger && Ship.rigidbody.velocity.magnitude > 60, "the dash");
+		Assert.Equal("guiBoost_off", Shown("guiRStickBG", "guiBoost"));
+		string icons = string.Join(" ", new[] { 4.7f, 0.8f, 1.5f, 1.5f, 1.5f }.Select(s => { Run.Then("wait " + s); return Shown("guiRStickBG", "guiBoost"); }));
+		Assert.Equal("guiBoost_1 guiBoost_2 guiBoost_3 guiBoost_4 guiBoost_on", icons);
+		Assert.Contains("number guiScore: 200", Run.Then("screen"));
+		Assert.True(Ship.m_bShieldActive, "rammed with no harm");
+		LevelTests.Play(Phone, 1, 1, "wait 4.5", "click guiBoost_on", "wait 0.5");
+		Assert.True(Ship.m_collider.isTrigger && Ship.rigidbody.velocity.magnitude > 60, "the dash on the phone");
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void WhatABoostingShipTouchesTakesItsDamageButNotTheShip()
+	{
+		LevelTests.Play(LevelTests.Desktop, 1, 1, "wait 4.5", "tap Fire2");
+		UnitAsteroid rock = All<UnitAsteroid>()[0];
+		Ship.SendMessage("OnCollisionEnter", new Collision { gameObject = rock.gameObject });
+		Assert.True(rock.m_bDestroyed && Ship.m_bShieldActive);
+		LevelTests.NoErrors();
+	}
+}
