@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +11,13 @@ public class PlayTests
 	static T[] All<T>() where T : Object { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 	// The active children of a HUD object whose names start with prefix.
 	static string Shown(string parent, string prefix) { return string.Join(" ", GameObject.Find(parent).transform.Cast<Transform>().Where(t => t.gameObject.active && t.name.StartsWith(prefix)).Select(t => t.name)); }
+	// The enemy shots in flight in the trail pool.
+	static int EnemyShots()
+	{
+		TrailPool pool = TrailPool.GetInstance();
+		int live = (int)typeof(TrailPool).GetField("m_nLast", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool);
+		return ((TrailLT[])typeof(TrailPool).GetField("m_Trails", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool)).Take(live).Count(t => !t.m_bPlayerOwner && t.m_TTL > 0);
+	}
 
 	[Fact]
 	public void Fire2OrTheBoostIconDashesRamsWhatItMeetsAndTheIconsRefill()
@@ -33,6 +41,25 @@ public class PlayTests
 		UnitAsteroid rock = All<UnitAsteroid>()[0];
 		Ship.SendMessage("OnCollisionEnter", new Collision { gameObject = rock.gameObject });
 		Assert.True(rock.m_bDestroyed && Ship.m_bShieldActive);
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void JumpOrTheNukeIconBlastsTheUnitsAroundAndClearsTheEnemyShots()
+	{
+		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 0.1");
+		PlayerPrefs.SetInt("gameNukes", 1);
+		Application.LoadLevel("Loading");
+		Run.Then("wait 4.6");
+		Assert.True(EnemyShots() > 0);
+		string screen = Run.Then("tap Jump", "screen");
+		Assert.Equal(0, EnemyShots());
+		Assert.DoesNotContain("guiNuke", screen);
+		Assert.Equal("guiNuke_off", Shown("guiLStickBG", "guiNuke_"));
+		Run.Then("wait 0.5", "tap Jump");
+		Assert.Equal(0, SceneServer.GetInstance().m_nNukes);
+		Assert.DoesNotContain(All<Unit>(), u => u is UnitRaven2 || u is UnitSentinel);
+		Assert.Contains("number guiNukes: 2", LevelTests.Play(Phone, 1, 2, "wait 4.6", "click guiNuke_on", "screen"));
 		LevelTests.NoErrors();
 	}
 }
