@@ -95,6 +95,9 @@ public static partial class Scenes
 
 		Powerup life = Pickup("PowerupLife", Powerup_Type.Life, 1), nuke = Pickup("PowerupNuke", Powerup_Type.Nuke, 1);
 		Powerup gun = Pickup("PowerupWeapon", Powerup_Type.Weapon, (int)Weapon_Type.Minigun);
+		Powerup points = Pickup("PowerupPoints", Powerup_Type.Points, 1000), shield = Pickup("PowerupShield", Powerup_Type.Shield, 1);
+		Powerup power = Pickup("PowerupDamage", Powerup_Type.PowerDamage, 3);
+		power.m_fVal = 10;
 		Unit mine = UnitPrefab<UnitStaticExplosive>("Mine", 10, 50);
 		mine.gameObject.layer = 12;
 		Unit bomber = UnitPrefab<UnitBomber>("Bomber", 30, 300);
@@ -108,7 +111,10 @@ public static partial class Scenes
 		AddPhase(root.transform, powerups, null,
 			Wave(Spawner(asteroid, 3, true), Spawner(asteroidSpr, 1, false)),
 			Wave(Spawner(bomber, 1, false), Spawner(UnitPrefab<UnitCannon>("Cannon", 30, 300, enemyGun), 1, false), Spawner(mine, 1, false)));
-		AddPhase(root.transform, powerups, Wave(Spawner(life, 1, false), Spawner(gun, 1, false)),
+		// The supplies come across the ship from the units, all at one spot.
+		GameObject[] supplies = Array.ConvertAll(new[] { life, gun, points, shield, nuke, power }, p => Spawner(p, 1, false));
+		foreach (GameObject s in supplies) s.GetComponent<Spawn>().m_fAngleStart = 180;
+		AddPhase(root.transform, powerups, Wave(supplies),
 			Wave(Spawner(UnitPrefab<UnitRaven2>("Raven", 30, 400, enemyGun), 1, true), Spawner(UnitPrefab<UnitSentinel>("Sentinel", 30, 400, enemyGun), 1, false)),
 			Wave(Spawner(generator, 2, false), Spawner(asteroid, 2, false)));
 	}
@@ -142,7 +148,7 @@ public static partial class Scenes
 		foreach (string w in new[] { "Laser", "Minigun", "Bouncer" }) HudIcon(w, stick, 3.5f, -3, false);
 		HudNumber("guiRankingPos", HudIcon("guiRanking", gui, 0, 2.5f, false).transform, 0, 2.5f);
 		Transform texts = Obj("Texts", guiCamera.transform).transform;
-		Painted("text", texts, typeof(MeshFilter), typeof(HUDText), typeof(HUDIcon));
+		Painted("text", texts, typeof(MeshFilter), typeof(HUDText), typeof(HUDIcon)).layer = HudLayer;
 		Painted("textScore", texts, typeof(TextMesh), typeof(HUDText));
 	}
 
@@ -216,7 +222,7 @@ public static partial class Scenes
 	static Powerup Pickup(string name, Powerup_Type type, int val)
 	{
 		Powerup p = UnitPrefab<Powerup>(name, 1, 0);
-		p.m_type = type; p.m_nVal = val; p.m_name = "";
+		p.m_type = type; p.m_nVal = val; p.m_name = name;
 		p.collider.isTrigger = true;
 		return p;
 	}

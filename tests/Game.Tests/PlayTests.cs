@@ -11,6 +11,8 @@ public class PlayTests
 	static T[] All<T>() where T : Object { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 	// The active children of a HUD object whose names start with prefix.
 	static string Shown(string parent, string prefix) { return string.Join(" ", GameObject.Find(parent).transform.Cast<Transform>().Where(t => t.gameObject.active && t.name.StartsWith(prefix)).Select(t => t.name)); }
+	// The screen point of t as camera c shows it.
+	static Vector3 At(Camera c, Transform t) { Vector3 p = c.WorldToScreenPoint(t.position); p.z = 0; return p; }
 	// The enemy shots in flight in the trail pool.
 	static int EnemyShots()
 	{
@@ -60,6 +62,26 @@ public class PlayTests
 		Assert.Equal(0, SceneServer.GetInstance().m_nNukes);
 		Assert.DoesNotContain(All<Unit>(), u => u is UnitRaven2 || u is UnitSentinel);
 		Assert.Contains("number guiNukes: 2", LevelTests.Play(Phone, 1, 2, "wait 4.6", "click guiNuke_on", "screen"));
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void UnitsDropPowerupsLabelledOnTheScreenAndEachDoesItsJob()
+	{
+		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 4", "tap Jump", "wait 1.5");
+		Powerup[] powerups = All<Powerup>();
+		Assert.Equal(7, powerups.Length); // the raven's drop and the six supplies
+		Camera gui = GameObject.Find("GUI Camera").camera;
+		HUDText[] labels = All<HUDText>().Where(t => t.name == "text(Clone)").ToArray();
+		Assert.All(powerups, p => Assert.Contains(labels, l => (At(gui, l.transform) - At(Camera.main, p.transform)).sqrMagnitude < 1));
+		string screen = Run.Then("axis Vertical 1", "wait 0.6", "screen");
+		Assert.Contains("number guiScore: 1800", screen); // 800 for the raven and the sentinel, 1000 points
+		Assert.Contains("number guiLives: 4", screen);
+		Assert.Contains("number guiNukes: 3", screen);
+		Assert.True(Ship.m_bShieldActive);
+		Assert.Equal("Minigun2", Ship.m_Weapons[Ship.m_nCurrentWeapon].name);
+		Assert.Equal(3, typeof(PlayerSpaceship).GetField("m_nPowerDmgMult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ship));
+		Assert.Single(All<HUDText>(), t => t.name == "text(Clone)");
 		LevelTests.NoErrors();
 	}
 }
