@@ -64,7 +64,9 @@ public static partial class Scenes
 		startFX.m_PhaseTextures = new[] { Banner("Phase 1"), Banner("Phase 2") };
 		startFX.m_PausedTexture = Banner("Paused");
 
-		Weapon enemyGun = Gun("EnemyGun", Shot("EnemyTrail"), 1f, 0.4f, 1);
+		Transform enemyTrail = Shot("EnemyTrail");
+		Weapon enemyGun = Gun("EnemyGun", enemyTrail, 1f, 0.4f, 1), salvoGun = Gun("SalvoGun", enemyTrail, 0.15f, 0.4f, 1);
+		salvoGun.m_nSalvoRepeats = 3; salvoGun.m_fSalvoLength = 1.5f;
 		GameObject player = Painted("Player", null, typeof(Rigidbody), typeof(SphereCollider), typeof(TrailRenderer), typeof(PlayerSpaceship));
 		player.layer = 15;
 		PlayerSpaceship ship = player.GetComponent<PlayerSpaceship>();
@@ -98,16 +100,20 @@ public static partial class Scenes
 		Powerup points = Pickup("PowerupPoints", Powerup_Type.Points, 1000), shield = Pickup("PowerupShield", Powerup_Type.Shield, 1);
 		Powerup power = Pickup("PowerupDamage", Powerup_Type.PowerDamage, 3);
 		power.m_fVal = 10;
-		Unit mine = UnitPrefab<UnitStaticExplosive>("Mine", 10, 50);
+		UnitStaticExplosive mine = UnitPrefab<UnitStaticExplosive>("Mine", 10, 50);
 		mine.gameObject.layer = 12;
+		mine.m_bExplosionDelayed = true; mine.m_fDetonationTimer = 4; mine.m_fExplosionRadius = 6;
 		Unit bomber = UnitPrefab<UnitBomber>("Bomber", 30, 300);
-		((UnitBomber)bomber).m_BombPrefab = (UnitStaticExplosive)mine;
-		Unit generator = UnitPrefab<UnitGenerator>("Generator", 10, 0);
-		generator.gameObject.layer = 12;
+		((UnitBomber)bomber).m_BombPrefab = mine;
 		Powerup[] powerups = { life, nuke, gun, null };
 		UnitAsteroid asteroid = UnitPrefab<UnitAsteroid>("Asteroid", 20, 100);
 		UnitAsteroid asteroidSpr = UnitPrefab<UnitAsteroidSpr>("AsteroidSpr", 20, 100);
 		asteroid.m_ChildrenAsteroid = asteroidSpr.m_ChildrenAsteroid = new Transform[0];
+		// A big asteroid that splits in two: Build makes the fragments under it, as the editor does.
+		UnitAsteroid big = UnitPrefab<UnitAsteroid>("BigAsteroid", 40, 200);
+		big.m_ChildrenAsteroid = new[] { asteroidSpr.transform, asteroidSpr.transform };
+		big.Build();
+		Engine.MakePrefab(big.gameObject).active = true;
 		AddPhase(root.transform, powerups, null,
 			Wave(Spawner(asteroid, 3, true), Spawner(asteroidSpr, 1, false)),
 			Wave(Spawner(bomber, 1, false), Spawner(UnitPrefab<UnitCannon>("Cannon", 30, 300, enemyGun), 1, false), Spawner(mine, 1, false)));
@@ -115,8 +121,28 @@ public static partial class Scenes
 		GameObject[] supplies = Array.ConvertAll(new[] { life, gun, points, shield, nuke, power }, p => Spawner(p, 1, false));
 		foreach (GameObject s in supplies) s.GetComponent<Spawn>().m_fAngleStart = 180;
 		AddPhase(root.transform, powerups, Wave(supplies),
-			Wave(Spawner(UnitPrefab<UnitRaven2>("Raven", 30, 400, enemyGun), 1, true), Spawner(UnitPrefab<UnitSentinel>("Sentinel", 30, 400, enemyGun), 1, false)),
-			Wave(Spawner(generator, 2, false), Spawner(asteroid, 2, false)));
+			Wave(Spawner(UnitPrefab<UnitRaven2>("Raven", 30, 400, enemyGun), 1, true), Spawner(UnitPrefab<UnitSentinel>("Sentinel", 30, 400, salvoGun), 1, false)),
+			Fence(Wave(Spawner(big, 2, false))));
+	}
+
+	// An energy fence to the right of the ship in a wave: a generator linked to a second one, placed
+	// by the ship when the wave starts (the second first, as it must stand when the first starts).
+	// The beam is drawn while the fence lives.
+	static WaveAttributes Fence(WaveAttributes wave)
+	{
+		UnitGenerator next = null;
+		for (int i = 1; i >= 0; i--)
+		{
+			GameObject go = Painted("Generator" + i, wave.transform, typeof(Rigidbody), typeof(SphereCollider), typeof(AudioSource), typeof(UnitGenerator));
+			go.layer = 12;
+			UnitGenerator g = go.GetComponent<UnitGenerator>();
+			g.bRandomizeSpawnAngle = false; g.qAngularPos = Quaternion.Euler(i == 0 ? -10 : 10, -20, 0); g.m_fTTL = 60;
+			g.m_Weapons = new Weapon[0];
+			if (next) g.m_NextGenerator = next.transform;
+			next = g;
+			go.active = false;
+		}
+		return wave;
 	}
 
 	// The HUD under "/GUI Camera" (an orthographic camera 4 high): the numbers and the icons the

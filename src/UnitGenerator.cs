@@ -114,6 +114,9 @@ public class UnitGenerator : Unit
 				m_bRender = true;
 			}
 
+            // A generator made at run time has no beam mesh yet: it builds its own.
+            if (m_generatorMesh == null || !m_generatorMesh.mesh)
+                BuildGenerator();
             m_meshFilter.mesh = m_generatorMesh.mesh;
 
             m_renderer.enabled = true;

@@ -214,6 +214,7 @@ namespace UnityEngine
 				Resume(true);
 				Time.EndFixed();
 			}
+			RunStarts(); // scripts made in the fixed steps start before their first Update, as in the engine
 			Each("Update");
 			Resume(false);
 			Each("LateUpdate");

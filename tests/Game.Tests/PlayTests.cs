@@ -13,12 +13,12 @@ public class PlayTests
 	static string Shown(string parent, string prefix) { return string.Join(" ", GameObject.Find(parent).transform.Cast<Transform>().Where(t => t.gameObject.active && t.name.StartsWith(prefix)).Select(t => t.name)); }
 	// The screen point of t as camera c shows it.
 	static Vector3 At(Camera c, Transform t) { Vector3 p = c.WorldToScreenPoint(t.position); p.z = 0; return p; }
-	// The enemy shots in flight in the trail pool.
-	static int EnemyShots()
+	// The enemy shots in flight in the trail pool (of one gun, if named).
+	static int EnemyShots(string gun = null)
 	{
 		TrailPool pool = TrailPool.GetInstance();
 		int live = (int)typeof(TrailPool).GetField("m_nLast", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool);
-		return ((TrailLT[])typeof(TrailPool).GetField("m_Trails", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool)).Take(live).Count(t => !t.m_bPlayerOwner && t.m_TTL > 0);
+		return ((TrailLT[])typeof(TrailPool).GetField("m_Trails", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool)).Take(live).Count(t => !t.m_bPlayerOwner && t.m_TTL > 0 && (gun == null || t.m_params.m_weapon.name == gun));
 	}
 
 	[Fact]
@@ -52,7 +52,8 @@ public class PlayTests
 		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 0.1");
 		PlayerPrefs.SetInt("gameNukes", 1);
 		Application.LoadLevel("Loading");
-		Run.Then("wait 4.6");
+		Run.Then("wait 3");
+		for (int i = 0; i < 120 && EnemyShots() == 0; i++) Run.Then("frames 1");
 		Assert.True(EnemyShots() > 0);
 		string screen = Run.Then("tap Jump", "screen");
 		Assert.Equal(0, EnemyShots());
@@ -82,6 +83,23 @@ public class PlayTests
 		Assert.Equal("Minigun2", Ship.m_Weapons[Ship.m_nCurrentWeapon].name);
 		Assert.Equal(3, typeof(PlayerSpaceship).GetField("m_nPowerDmgMult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ship));
 		Assert.Single(All<HUDText>(), t => t.name == "text(Clone)");
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void AsteroidsDriftOnTheSphereAndBigOnesSplitWhenShot()
+	{
+		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 4", "tap Jump", "wait 3");
+		UnitAsteroid[] big = All<UnitAsteroid>();
+		Vector3[] from = big.Select(a => a.transform.position).ToArray();
+		Run.Then("wait 0.5");
+		Assert.All(big, a => Assert.Equal(25, a.transform.position.magnitude, 0));
+		Assert.All(big, a => Assert.True((a.transform.position - from[System.Array.IndexOf(big, a)]).magnitude > 0.5f, "it drifts"));
+		Run.Then("axis Vertical1 1", "wait 0.6");
+		UnitAsteroid[] pieces = All<UnitAsteroid>().Where(a => a.name == "AsteroidSpr(Clone)").ToArray();
+		Assert.Equal(2, pieces.Length);
+		Assert.All(pieces, a => Assert.Equal(0.7f, a.transform.localScale.x, 2));
+		Assert.All(pieces, a => Assert.True(a.rigidbody.velocity.magnitude > 1, "the pieces fly off"));
 		LevelTests.NoErrors();
 	}
 }
