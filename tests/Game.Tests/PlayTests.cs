@@ -13,6 +13,9 @@ public class PlayTests
 	static string Shown(string parent, string prefix) { return string.Join(" ", GameObject.Find(parent).transform.Cast<Transform>().Where(t => t.gameObject.active && t.name.StartsWith(prefix)).Select(t => t.name)); }
 	// The screen point of t as camera c shows it.
 	static Vector3 At(Camera c, Transform t) { Vector3 p = c.WorldToScreenPoint(t.position); p.z = 0; return p; }
+	static float ToShip(Component c) { return (c.transform.position - Ship.transform.position).magnitude; }
+	// The enemy shots of gun in flight, frame by frame for the given seconds.
+	static int[] ShotsFor(string gun, float seconds) { return Enumerable.Range(0, (int)(seconds * 60)).Select(i => { Run.Then("frames 1"); return EnemyShots(gun); }).ToArray(); }
 	// The enemy shots in flight in the trail pool (of one gun, if named).
 	static int EnemyShots(string gun = null)
 	{
@@ -100,6 +103,62 @@ public class PlayTests
 		Assert.Equal(2, pieces.Length);
 		Assert.All(pieces, a => Assert.Equal(0.7f, a.transform.localScale.x, 2));
 		Assert.All(pieces, a => Assert.True(a.rigidbody.velocity.magnitude > 1, "the pieces fly off"));
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void TheBomberLaysMinesThatCountDownAndBlowAndTheCannonTurnsAndFires()
+	{
+		LevelTests.Play(LevelTests.Desktop, 1, 1, "wait 4.5", "tap Jump", "wait 5.7");
+		UnitBomber bomber = All<UnitBomber>().Single();
+		UnitCannon cannon = All<UnitCannon>().Single();
+		Vector3 at = bomber.transform.position;
+		UnitStaticExplosive mine = All<UnitStaticExplosive>().OrderBy(m => (m.transform.position - at).magnitude).First();
+		Assert.InRange(mine.m_fDetonationTimer, 3, 4);
+		Assert.True(ShotsFor("EnemyGun", 1.2f).Max() > 0, "the cannon fires");
+		Quaternion aim = cannon.transform.rotation;
+		Run.Then("axis Horizontal 0.2", "wait 2");
+		Assert.True(Quaternion.Angle(aim, cannon.transform.rotation) > 5, "the cannon turns after the ship");
+		Run.Then("wait 1");
+		Assert.False(mine, "the mine blew");
+		Assert.Equal(0, TrailLT.m_nFired);
+		Assert.True((bomber.transform.position - at).magnitude > 3, "the bomber flies on");
+		Assert.True(All<UnitStaticExplosive>().Length > 1, "and lays more");
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void TheSentinelChasesFiringSalvosAndTheRavenTurnsChargesAndFires()
+	{
+		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 2.6");
+		UnitSentinel sentinel = All<UnitSentinel>().Single();
+		UnitRaven2 raven = All<UnitRaven2>().Single();
+		float far = ToShip(sentinel);
+		Vector3 heading = raven.transform.forward;
+		int[] salvo = ShotsFor("SalvoGun", 2.6f);
+		Assert.True(ToShip(sentinel) < far - 2 && Vector3.Dot(sentinel.rigidbody.velocity.normalized, (Ship.transform.position - sentinel.transform.position).normalized) > 0.9f, "the sentinel closes in");
+		Assert.Equal(3, salvo.Max());
+		Assert.Matches("1+0+1", string.Concat(salvo.Select(n => n > 0 ? 1 : 0)));
+		Run.Then("wait 2");
+		Assert.True(Vector3.Dot(heading, raven.transform.forward) < 0, "the raven turns to the ship");
+		float speed = raven.rigidbody.velocity.magnitude;
+		Assert.True(ShotsFor("EnemyGun", 2).Max() > 0, "the raven fires");
+		Assert.True(raven.rigidbody.velocity.magnitude > speed + 1, "the raven charges");
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void TheFenceDrawsItsBeamBetweenItsGeneratorsAndHoldsTheShipBack()
+	{
+		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 4", "tap Jump", "wait 2");
+		UnitGenerator from = All<UnitGenerator>().Single(g => g.m_NextGenerator), to = from.m_NextGeneratorUnit;
+		Vector3[] beam = from.m_generatorMesh.mesh.vertices;
+		Assert.Equal(Vector3.zero, beam[1]);
+		Assert.True((beam[beam.Length - 2] - (to.transform.position - from.transform.position)).magnitude < 0.01f, "the beam ends at the other generator");
+		Vector3 across = Vector3.Cross(from.transform.position, to.transform.position).normalized;
+		float side = Vector3.Dot(Ship.transform.position, across);
+		Run.Then("axis Horizontal 1", "wait 1.5");
+		Assert.True(Vector3.Dot(Ship.transform.position, across) * System.Math.Sign(side) > -1.5f, "the ship is held on its side");
 		LevelTests.NoErrors();
 	}
 }
