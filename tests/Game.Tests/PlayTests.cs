@@ -13,6 +13,15 @@ public class PlayTests
 	static string Shown(string parent, string prefix) { return string.Join(" ", GameObject.Find(parent).transform.Cast<Transform>().Where(t => t.gameObject.active && t.name.StartsWith(prefix)).Select(t => t.name)); }
 	// The screen point of t as camera c shows it.
 	static Vector3 At(Camera c, Transform t) { Vector3 p = c.WorldToScreenPoint(t.position); p.z = 0; return p; }
+	// A saved ArcadeHard game at level 1, phase 2, with these settings changed, loaded as Play loads it.
+	static string Saved(string[] platform, (string, int)[] prefs, params string[] commands)
+	{
+		LevelTests.Play(platform, 1, 2, "wait 0.1");
+		foreach (var p in prefs) PlayerPrefs.SetInt(p.Item1, p.Item2);
+		Application.LoadLevel("Loading");
+		return Run.Then(commands);
+	}
+
 	static float ToShip(Component c) { return (c.transform.position - Ship.transform.position).magnitude; }
 	// The enemy shots of gun in flight, frame by frame for the given seconds.
 	static int[] ShotsFor(string gun, float seconds) { return Enumerable.Range(0, (int)(seconds * 60)).Select(i => { Run.Then("frames 1"); return EnemyShots(gun); }).ToArray(); }
@@ -159,6 +168,43 @@ public class PlayTests
 		float side = Vector3.Dot(Ship.transform.position, across);
 		Run.Then("axis Horizontal 1", "wait 1.5");
 		Assert.True(Vector3.Dot(Ship.transform.position, across) * System.Math.Sign(side) > -1.5f, "the ship is held on its side");
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void AHitTakesTheShieldThenALifeAndAGunLevelAndTheShipComesBack()
+	{
+		Saved(LevelTests.Desktop, new[] { ("gameMinigunLvl", 2) }, "wait 2.5", "tap Fire3");
+		Assert.Equal("Minigun2", Ship.m_Weapons[Ship.m_nCurrentWeapon].name);
+		SceneServer server = SceneServer.GetInstance();
+		for (int i = 0; i < 1800 && Ship.m_bShieldActive; i++) Run.Then("frames 1");
+		Assert.Equal(3, server.nLivesNum);
+		for (int i = 0; i < 1800 && server.nLivesNum == 3; i++) Run.Then("frames 1");
+		Assert.Equal("Minigun1", Ship.m_Weapons[Ship.m_nCurrentWeapon].name);
+		Assert.False(Ship.renderer.enabled || Ship.IsControllable());
+		Assert.Contains("number guiLives: 2", Run.Then("wait 3.1", "screen"));
+		Assert.True(Ship.renderer.enabled && Ship.IsControllable() && Ship.m_bShieldActive, "the ship is back with its shield");
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void WithNoLivesLeftTheGameOverPageCountsTheScoreUpAndRestartPlaysAgain()
+	{
+		Saved(Phone, new[] { ("gameLifes", 0), ("gameScore", 2000) });
+		string counted = "";
+		for (int i = 0; i < 3600 && !counted.EndsWith(" 2800"); i++)
+		{
+			string screen = Run.Then("frames 1", "screen");
+			int at = screen.IndexOf("text ScoreVal: ");
+			string val = at < 0 ? null : screen.Substring(at + 15, screen.IndexOf('\n', at) - at - 15);
+			if (val != null && !counted.EndsWith(" " + val)) counted += " " + val;
+		}
+		Assert.Matches("^ 280 350 437 .* 2800$", counted); // 2000 saved and the raven and the sentinel
+		Assert.Contains("text GameOverText: GAME OVER", Run.Then("screen"));
+		string again = Run.Then("wait 1", "click RESTART", "wait 2", "screen");
+		Assert.Contains("texture guiStart Phase 1", again);
+		Assert.Contains("number guiLives: 3", again);
+		Assert.Contains("number guiScore: 0", again);
 		LevelTests.NoErrors();
 	}
 }
