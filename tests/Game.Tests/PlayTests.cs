@@ -207,4 +207,41 @@ public class PlayTests
 		Assert.Contains("number guiScore: 0", again);
 		LevelTests.NoErrors();
 	}
+
+	[Fact]
+	public void EachModeSetsItsUnitsItsGunsItsDowngradesAndItsPowerups()
+	{
+		// mode, survival loop: landing time, asteroid health and speed (of 20 and 1), laser at the start,
+		// after an upgrade and a downgrade, and whether a powerup is asked for after 30 s
+		var modes = new[] {
+			(Game_Mode.ArcadeHard, 0, 1.25f, 20, 1f, "Laser1", "Laser1", true), (Game_Mode.Training, 0, 1.4f, 20, 1f, "Laser1", "Laser2", false),
+			(Game_Mode.HardCore, 0, 1.25f, 20, 1f, "LaserHC", "LaserHC", false), (Game_Mode.Casual, 0, 1.5f, 10, 0.8f, "LaserHC", "LaserHC", false),
+			(Game_Mode.ArcadeNormal, 0, 1.4f, 13, 0.85f, "Laser2", "Laser2", true), (Game_Mode.Survival, 2, 1.25f, 28, 1.1f, "Laser2", "Laser2", true) };
+		foreach (var m in modes)
+		{
+			Saved(LevelTests.Desktop, new[] { ("gameMode", (int)m.Item1), ("survivalLoop", m.Item2), ("gameActivePhase", 1), ("gameScore", 0) }, "wait 2");
+			SceneServer server = SceneServer.GetInstance();
+			Assert.Equal(m.Item3, Unit.m_fLandingTimeTotal);
+			Assert.Equal(Enumerable.Repeat(m.Item4, 4), All<UnitAsteroid>().Select(a => a.iHealth));
+			Assert.Equal(m.Item5, server.GetSpeedMultiplier(), 3);
+			Assert.Equal(m.Item1 + " " + m.Item6, m.Item1 + " " + Ship.m_Weapons[0].name);
+			server.UpgradeCannon();
+			server.DowngradeWeapon(0);
+			Assert.Equal(m.Item1 + " " + m.Item7, m.Item1 + " " + Ship.m_Weapons[0].name);
+			Run.Then("wait 28.5");
+			Assert.Equal(m.Item8, SceneServer.m_RequestedPowerup != null);
+		}
+		LevelTests.NoErrors();
+	}
+
+	[Fact]
+	public void SurvivalLoopsBackToTheFirstPhaseWithTougherUnits()
+	{
+		Saved(LevelTests.Desktop, new[] { ("gameMode", (int)Game_Mode.Survival), ("survivalLoop", 0) }, "wait 4", "tap Jump", "wait 5", "tap Jump", "wait 10", "click Back", "wait 3");
+		Assert.Equal(1, PlayerPrefs.GetInt("survivalLoop"));
+		Assert.Contains("texture guiStart Phase 1", Run.Then("screen"));
+		Assert.Equal(new[] { 24, 24, 24, 24 }, All<UnitAsteroid>().Select(a => a.iHealth));
+		Assert.Equal(1.05f, SceneServer.GetInstance().GetSpeedMultiplier(), 3);
+		LevelTests.NoErrors();
+	}
 }
