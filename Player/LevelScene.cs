@@ -127,7 +127,7 @@ public static partial class Scenes
 
 	// An energy fence to the right of the ship in a wave: a generator linked to a second one, placed
 	// by the ship when the wave starts (the second first, as it must stand when the first starts).
-	// The beam is drawn while the fence lives.
+	// They get a time to live, without which the beam never fades in.
 	static WaveAttributes Fence(WaveAttributes wave)
 	{
 		UnitGenerator next = null;

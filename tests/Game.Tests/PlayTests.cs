@@ -13,7 +13,7 @@ public class PlayTests
 	static string Shown(string parent, string prefix) { return string.Join(" ", GameObject.Find(parent).transform.Cast<Transform>().Where(t => t.gameObject.active && t.name.StartsWith(prefix)).Select(t => t.name)); }
 	// The screen point of t as camera c shows it.
 	static Vector3 At(Camera c, Transform t) { Vector3 p = c.WorldToScreenPoint(t.position); p.z = 0; return p; }
-	// A saved ArcadeHard game at level 1, phase 2, with these settings changed, loaded as Play loads it.
+	// The saved ArcadeHard game of LevelTests.Play at level 1, phase 2, with these settings changed.
 	static string Saved(string[] platform, (string, int)[] prefs, params string[] commands)
 	{
 		LevelTests.Play(platform, 1, 2, "wait 0.1");
@@ -22,6 +22,7 @@ public class PlayTests
 		return Run.Then(commands);
 	}
 
+	// How far c is from the ship.
 	static float ToShip(Component c) { return (c.transform.position - Ship.transform.position).magnitude; }
 	// The enemy shots of gun in flight, frame by frame for the given seconds.
 	static int[] ShotsFor(string gun, float seconds) { return Enumerable.Range(0, (int)(seconds * 60)).Select(i => { Run.Then("frames 1"); return EnemyShots(gun); }).ToArray(); }
@@ -61,10 +62,7 @@ public class PlayTests
 	[Fact]
 	public void JumpOrTheNukeIconBlastsTheUnitsAroundAndClearsTheEnemyShots()
 	{
-		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 0.1");
-		PlayerPrefs.SetInt("gameNukes", 1);
-		Application.LoadLevel("Loading");
-		Run.Then("wait 3");
+		Saved(LevelTests.Desktop, new[] { ("gameNukes", 1) }, "wait 3");
 		for (int i = 0; i < 120 && EnemyShots() == 0; i++) Run.Then("frames 1");
 		Assert.True(EnemyShots() > 0);
 		string screen = Run.Then("tap Jump", "screen");
