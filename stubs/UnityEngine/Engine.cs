@@ -32,7 +32,6 @@ namespace UnityEngine
 
 		/// <summary>Adds a scene under the next build index; build makes its objects.</summary>
 		public static void RegisterScene(string name, Action build) { s_scenes.Add(new KeyValuePair<string, Action>(name, build)); }
-		public static IEnumerable<GameObject> Objects { get { return AllObjects(); } }
 
 		/// <summary>Makes go and its children a prefab: an asset that never wakes and is never found, only copied.</summary>
 		public static GameObject MakePrefab(GameObject go)

@@ -20,11 +20,8 @@ namespace UnityEngine
 		public static float GetAxisRaw(string name) { float v; return s_axes.TryGetValue(name, out v) ? v : 0f; }
 		public static bool GetButton(string name) { return s_held.Contains("button " + name); }
 		public static bool GetButtonDown(string name) { return Down("button " + name); }
-		public static bool GetButtonUp(string name) { return Up("button " + name); }
-		public static bool GetKey(KeyCode key) { return s_held.Contains(KeyName(key)); }
 		public static bool GetKeyDown(KeyCode key) { return Down(KeyName(key)); }
 		public static bool GetKeyUp(KeyCode key) { return Up(KeyName(key)); }
-		public static bool GetKey(string name) { return s_held.Contains(name); }
 		public static bool GetKeyDown(string name) { return Down(name); }
 		public static bool GetKeyUp(string name) { return Up(name); }
 		public static bool GetMouseButton(int button) { return s_held.Contains("mouse " + button); }

@@ -9,13 +9,10 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int s_nextId = 1;
 		internal bool m_destroyed;
-		int m_id = s_nextId++;
 		string m_name = "";
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public int GetInstanceID() { return m_id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.m_destroyed; }

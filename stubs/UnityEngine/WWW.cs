@@ -19,11 +19,9 @@ namespace UnityEngine
 		/// <summary>Where requests go instead of the host in their URL; null: no network.</summary>
 		public static string Redirect;
 		public ThreadPriority threadPriority;
-		public string url { get; private set; }
 
 		public WWW(string url)
 		{
-			this.url = url;
 			m_task = Fetch(url);
 			lock (s_open) s_open.Add(this);
 		}
