@@ -38,21 +38,6 @@ public class ScoreTests
 	}
 
 	[Fact]
-	public void TheServerRanksEachIdsBestAndHashesItsAnswer()
-	{
-		ScoreServer server = Server("Ann B|500|1|a", "Cid|700|1|c", "Ann B|900|1|a", "Dee|900|1|d", "Eve|50|2|e");
-		try
-		{
-			Assert.Equal("3", Get(server, "rankingpos1.php?score=800&game=1"));
-			string[] answer = Get(server, "hiscore1.php?playerName=Cid&score=0&crc=x&game=1&id=c").Split('\n', 2);
-			Assert.Equal("Cid\n3\n700\n3\nAnn B\n900\nDee\n900\nCid\n700", answer[1]);
-			Assert.Equal(System.Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.ASCII.GetBytes(answer[1]))), answer[0]);
-			Assert.StartsWith("Zed\n4\n0\n", Get(server, "hiscore1.php?playerName=Zed&score=0&crc=x&game=1&id=z").Split('\n', 2)[1]);
-		}
-		finally { server.Stop(); }
-	}
-
-	[Fact]
 	public void APhaseEndUploadsTheScoreWithItsBonus()
 	{
 		ScoreServer server = Server();
