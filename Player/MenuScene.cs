@@ -44,7 +44,8 @@ public static partial class Scenes
 		MenuObject main = menu.m_menuMain = menu.m_ActivateMenu = MenuPage("Main", root.transform, "BACK");
 		MenuObject name = menu.m_menuPlayerName = MenuPage("Name", root.transform, "BACK");
 		MenuButtonAt(name, "player", 1, ButtonType.PlayerName).gameObject.name = "PlayerName";
-		Opens(MenuButtonAt(name, "OK", 0, ButtonType.Normal), main);
+		// OK goes back where the page came from: the main page from PLAYER, the title at the first start.
+		MenuButtonAt(name, "OK", 0, ButtonType.Back);
 
 		MenuObject planet = MenuPage("Planet", root.transform, "BACK");
 		planet.m_type = MenuType.SelectPlanet;

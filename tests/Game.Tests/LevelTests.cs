@@ -29,7 +29,7 @@ public class LevelTests
 	[Fact]
 	public void ANewGameStartsFromTheMenuAndASavedOneContinuesAtItsPhase()
 	{
-		string game = Run.Play(Desktop, "wait 5.5", "click OK", "wait 1", "click PLAY", "wait 1", "click ARCADE", "wait 1", "click HARD", "wait 1", "click START", "wait 2", "screen");
+		string game = Run.Play(Desktop, "wait 5.5", "click OK", "wait 1", "click 480 320", "wait 1", "click PLAY", "wait 1", "click ARCADE", "wait 1", "click HARD", "wait 1", "click START", "wait 2", "screen");
 		Assert.Contains("texture guiStart Phase 1 alpha", game);
 		Assert.Contains("number guiLives: 3", game);
 		NoErrors();

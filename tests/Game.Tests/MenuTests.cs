@@ -44,7 +44,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void TheFirstStartAsksForTheNameOnTheKeyboardAndTheButtonAsksAgain()
+	public void TheFirstStartAsksForTheNameOnTheKeyboardAndTheButtonAsksAgainAndOkGoesBack()
 	{
 		// A tap while the name page comes does not skip it.
 		Assert.Contains("button PlayerName \"player\"", Run.Play("wait 4.1", "click 480 320", "wait 1", "screen"));
@@ -53,10 +53,14 @@ public class MenuTests : IDisposable
 		Run.Then("type  Pilot of the Galaxy", "enter");
 		Assert.Contains("s\tplayerName\tAce Pilot of the\n", Run.PrefsFile());
 		Assert.Contains("i\tfirstTimeStart\t0", Run.PrefsFile());
-		Run.Then("click OK", "wait 1", "click PLAYER", "wait 1");
+		// OK at the first start closes to the title; from PLAYER it returns to the main page.
+		Assert.Contains("TOUCH TO CONTINUE", Run.Then("click OK", "wait 1", "screen"));
+		Run.Then("click 480 320", "wait 1", "click PLAYER", "wait 1");
 		Assert.Null(TouchScreenKeyboard.Current);
 		Run.Then("click PlayerName", "type !");
 		Assert.Equal("Ace Pilot of the", TouchScreenKeyboard.Current.text);
+		Run.Then("enter", "click OK", "wait 1", "click BACK", "wait 1", "tap Escape", "wait 1", "click QUIT", "wait 1");
+		Assert.True(Engine.QuitRequested);
 	}
 
 	[Theory]
