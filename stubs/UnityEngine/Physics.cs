@@ -110,8 +110,22 @@ namespace UnityEngine
 		public bool useGravity = true, isKinematic, detectCollisions = true, freezeRotation;
 		public RigidbodyInterpolation interpolation;
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		// A pose set here reaches the transform at the next physics step, as in the engine; a write
+		// to the transform before that step wins.
+		bool m_setPosition, m_setRotation;
+		Vector3 m_position, m_positionFrom;
+		Quaternion m_rotation, m_rotationFrom;
+
+		public Vector3 position
+		{
+			get { return m_setPosition && transform.position.Equals(m_positionFrom) ? m_position : transform.position; }
+			set { m_position = value; m_positionFrom = transform.position; m_setPosition = true; }
+		}
+		public Quaternion rotation
+		{
+			get { return m_setRotation && transform.rotation.Equals(m_rotationFrom) ? m_rotation : transform.rotation; }
+			set { m_rotation = value; m_rotationFrom = transform.rotation; m_setRotation = true; }
+		}
 
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
@@ -126,14 +140,18 @@ namespace UnityEngine
 
 		internal void Move(float dt)
 		{
+			Transform t = transform;
+			if (m_setPosition) t.position = position;
+			if (m_setRotation) t.rotation = rotation;
+			m_setPosition = m_setRotation = false;
 			if (isKinematic) return;
 			if (useGravity) velocity += Physics.gravity * dt;
 			velocity *= Mathf.Clamp01(1f - drag * dt);
-			position += velocity * dt;
+			t.position += velocity * dt;
 			if (freezeRotation) return;
 			angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
 			float speed = angularVelocity.magnitude;
-			if (speed > 1e-6f) rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, angularVelocity / speed) * rotation;
+			if (speed > 1e-6f) t.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, angularVelocity / speed) * t.rotation;
 		}
 	}
 

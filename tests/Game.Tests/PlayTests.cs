@@ -163,9 +163,14 @@ public class PlayTests
 		Assert.Equal(Vector3.zero, beam[1]);
 		Assert.True((beam[beam.Length - 2] - (to.transform.position - from.transform.position)).magnitude < 0.01f, "the beam ends at the other generator");
 		Vector3 across = Vector3.Cross(from.transform.position, to.transform.position).normalized;
-		float side = Vector3.Dot(Ship.transform.position, across);
-		Run.Then("axis Horizontal 1", "wait 1.5");
-		Assert.True(Vector3.Dot(Ship.transform.position, across) * System.Math.Sign(side) > -1.5f, "the ship is held on its side");
+		float side = System.Math.Sign(Vector3.Dot(Ship.transform.position, across)), past = 0;
+		// Flown into the beam and let go there, the ship is pushed back to its side each time it
+		// crosses, and it flies away from the fence.
+		Run.Then("axis Horizontal 1", "wait 1.5", "axis Horizontal 0");
+		for (int i = 0; i < 90; i++) { Run.Then("frames 1"); past = System.Math.Min(past, Vector3.Dot(Ship.transform.position, across) * side); }
+		Assert.True(past > -0.3f, "the ship is back on its side");
+		Run.Then("axis Horizontal -1", "wait 1");
+		Assert.True(Vector3.Dot(Ship.transform.position, across) * side > 5, "the ship flies away");
 		LevelTests.NoErrors();
 	}
 
