@@ -96,9 +96,7 @@ public static partial class Scenes
 		MenuObject gameplay = MenuPage("Gameplay", root.transform, "BACK");
 		gameplay.m_ScrollMax = 5;
 		y = Options(gameplay, 4, OptionType.AutochangeOff, "AUTOCHANGE OFF", "AUTOCHANGE ON", "RANKING OFF", "RANKING ON", "AUTOPAUSE OFF", "AUTOPAUSE ON");
-		// The GUI mode is for the phone only.
 		y = Options(gameplay, y, OptionType.GuiModePhone, "GUI PHONE", "GUI TABLET");
-		foreach (MenuButton b in gameplay.GetComponentsInChildren(typeof(MenuButton))) if (b.m_optionType >= OptionType.GuiModePhone) b.m_Show = ShowFlag.iOS;
 		Slider(gameplay, "CAMERA ZOOM", y--, "optionCameraZoom", SliderType.GFX_CameraFOV, ValueType.Percent, 50, 150);
 		Slider(gameplay, "CAMERA POSITION DELAY", y--, "optionCamPosDelay", SliderType.Normal, ValueType.Float, 0, 100);
 		Slider(gameplay, "CAMERA ROTATION DELAY", y--, "optionCamRotDelay", SliderType.Normal, ValueType.Float, 0, 100);
@@ -135,8 +133,7 @@ public static partial class Scenes
 		Opens(MenuButtonAt(main, "HIGHSCORES", 0, ButtonType.Normal), scores);
 		Opens(MenuButtonAt(main, "CREDITS", -1, ButtonType.Normal), credits);
 		Opens(MenuButtonAt(main, "PLAYER", -2, ButtonType.Normal), name);
-		// The desktop quits from the main page; the phone has its back key (Escape).
-		Opens(MenuButtonAt(main, "EXIT", -3, ButtonType.Normal), menu.m_menuQuit).m_Show = ShowFlag.Desktop;
+		Opens(MenuButtonAt(main, "EXIT", -3, ButtonType.Normal), menu.m_menuQuit);
 
 		foreach (MenuObject page in root.GetComponentsInChildren(typeof(MenuObject))) page.gameObject.SetActiveRecursively(false);
 	}

@@ -51,11 +51,11 @@ public class MenuButton : MonoBehaviour {           // el botón de menú en sí
 
     void OnEnable() {
         m_bVisible = true;
-        if(m_Show == ShowFlag.iOS && Application.platform != RuntimePlatform.IPhonePlayer) {
+        if(m_Show == ShowFlag.iOS) {
             Hide();
             gameObject.SetActiveRecursively(false);
             return;
-        } else if(m_Show == ShowFlag.Desktop && (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)) {
+        } else if(m_Show == ShowFlag.Desktop) {
             Hide();
             gameObject.SetActiveRecursively(false);
             return;

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The library of score-popup sprites that HUDText keeps a reference to; nothing in the game uses
-/// it, so it holds nothing.
+/// The library of score-popup sprites that HUDText keeps a reference to.
 /// </summary>
 public class ScoreSpritesLib {
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Where a MenuButton is shown: everywhere, on the iPhone only, or off the phones only.
+/// Where a MenuButton is shown: Always shows it; iOS and Desktop hide it as it is enabled.
 /// </summary>
 public enum ShowFlag {
 	Always = 0,

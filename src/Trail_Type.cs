@@ -1,5 +1,5 @@
 /// <summary>
-/// Trail kind of a Weapon; no code reads it, so no values are named.
+/// Trail kind of a Weapon.
 /// </summary>
 public enum Trail_Type {
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// How a MenuButtonSlider stores and shows its value (global, so it wins over System.ValueType).
+/// How a MenuButtonSlider stores and shows its value.
 /// </summary>
 public enum ValueType {
 	Int = 0,

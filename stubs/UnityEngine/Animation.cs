@@ -26,8 +26,6 @@ namespace UnityEngine
 		AnimationState() { }
 		internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; length = clip != null ? clip.length : 0f; wrapMode = clip != null ? clip.wrapMode : WrapMode.Default; }
 
-		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
-
 		// A state plays while enabled, and for a clip that does not repeat, until its time reaches its length.
 		internal bool playing { get { return enabled && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever || time < length); } }
 	}

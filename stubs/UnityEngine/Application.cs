@@ -17,8 +17,6 @@ namespace UnityEngine
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 
 		public static void LoadLevel(string name) { Request(name, false); }
-		public static void LoadLevel(int index) { Request(Engine.SceneName(index), false); }
-		public static void LoadLevelAdditive(string name) { Request(name, true); }
 		public static void LoadLevelAdditive(int index) { Request(Engine.SceneName(index), true); }
 
 		static void Request(string name, bool additive)

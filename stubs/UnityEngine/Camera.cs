@@ -7,17 +7,14 @@ namespace UnityEngine
 
 	public sealed class Camera : Behaviour
 	{
-		float m_aspect = -1f;
 		public float fieldOfView = 60f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public float nearClipPlane = 0.3f;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public int cullingMask = -1;
 		public float depth;
-		public Color backgroundColor = Color.black;
-		public RenderTexture targetTexture;
 		public float[] layerCullDistances = new float[32];
 
 		public static Camera main
@@ -32,7 +29,7 @@ namespace UnityEngine
 
 		public float pixelWidth { get { return rect.width * Screen.width; } }
 		public float pixelHeight { get { return rect.height * Screen.height; } }
-		public float aspect { get { return m_aspect > 0 ? m_aspect : pixelWidth / pixelHeight; } set { m_aspect = value; } }
+		public float aspect { get { return pixelWidth / pixelHeight; } }
 
 		// The half extents of the view at distance 1 (perspective) or at any distance (orthographic).
 		Vector2 HalfExtents()

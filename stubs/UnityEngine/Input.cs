@@ -16,13 +16,11 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return new Vector3(s_mouse.x, s_mouse.y, 0); } }
 
-		public static float GetAxis(string name) { return GetAxisRaw(name); }
 		public static float GetAxisRaw(string name) { float v; return s_axes.TryGetValue(name, out v) ? v : 0f; }
 		public static bool GetButton(string name) { return s_held.Contains("button " + name); }
 		public static bool GetButtonDown(string name) { return Down("button " + name); }
 		public static bool GetKeyDown(KeyCode key) { return Down(KeyName(key)); }
 		public static bool GetKeyUp(KeyCode key) { return Up(KeyName(key)); }
-		public static bool GetKeyDown(string name) { return Down(name); }
 		public static bool GetKeyUp(string name) { return Up(name); }
 		public static bool GetMouseButton(int button) { return s_held.Contains("mouse " + button); }
 		public static bool GetMouseButtonDown(int button) { return Down("mouse " + button); }
@@ -37,7 +35,6 @@ namespace UnityEngine
 
 		// The host's side.
 		public static void SetAxis(string name, float value) { s_axes[name] = value; }
-		public static void SetKey(string name, bool held) { Set(name, held); }
 		public static void SetKey(KeyCode key, bool held) { Set(KeyName(key), held); }
 		public static void SetButton(string name, bool held) { Set("button " + name, held); }
 		public static void SetMouseButton(int button, bool held) { Set("mouse " + button, held); }

@@ -91,13 +91,5 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.m_children.ToArray())
 				if (!child.m_destroyed) Walk(child.gameObject, name, value, hasValue, ref received);
 		}
-
-		internal static void Upwards(GameObject go, string name, object value, bool hasValue, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = go.transform; t != null; t = t.parent)
-				if (t.gameObject.active && SendTo(t.gameObject, name, value, hasValue)) received = true;
-			if (!received) NoReceiver(go, name, options);
-		}
 	}
 }

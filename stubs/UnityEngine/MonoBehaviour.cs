@@ -14,7 +14,7 @@ namespace UnityEngine
 		internal bool m_awoken, m_started, m_onEnabled;
 		internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
@@ -24,12 +24,12 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			return Begin((IEnumerator)m.Invoke(this, value != null ? new[] { value } : null), methodName);
+			return Begin((IEnumerator)m.Invoke(this, value != null ? new[] { value } : null));
 		}
 
-		Coroutine Begin(IEnumerator routine, string methodName)
+		Coroutine Begin(IEnumerator routine)
 		{
-			Coroutine c = new Coroutine(this, routine, methodName);
+			Coroutine c = new Coroutine(this, routine);
 			if (!gameObject.active)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
@@ -41,10 +41,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in m_coroutines) if (c.m_methodName == methodName) c.m_done = true;
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in m_coroutines) c.m_done = true;
@@ -66,7 +62,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour m_owner;
-		internal readonly string m_methodName;
 		internal bool m_done;
 		internal int m_lastFrame = Engine.Frame;
 		readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
@@ -74,10 +69,9 @@ namespace UnityEngine
 		float m_resumeTime;
 		bool m_fixed;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_owner = owner;
-			m_methodName = methodName;
 			m_stack.Push(routine);
 		}
 

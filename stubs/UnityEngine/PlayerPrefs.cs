@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static string FilePath { get { return Path.Combine(s_folder, "prefs.txt"); } }
 
 		public static bool HasKey(string key) { return s_values.ContainsKey(key); }
-		public static void DeleteKey(string key) { s_dirty |= s_values.Remove(key); }
 		public static void DeleteAll() { s_values.Clear(); s_dirty = true; }
 		public static void Save() { s_dirty = true; Flush(); }
 
@@ -26,7 +25,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue) { object v; return s_values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
 		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { object v; return s_values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return s_values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }

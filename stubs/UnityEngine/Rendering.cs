@@ -57,24 +57,16 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		public bool HasProperty(string n) { return m_props.ContainsKey(n) || m_st.ContainsKey(n); }
 		public void SetColor(string n, Color v) { m_props[n] = v; }
 		public Color GetColor(string n) { return Get(n, Color.white); }
 		public void SetFloat(string n, float v) { m_props[n] = v; }
 		public float GetFloat(string n) { return Get(n, 0f); }
-		public void SetVector(string n, Vector4 v) { m_props[n] = v; }
-		public Vector4 GetVector(string n) { return Get(n, new Vector4()); }
-		public void SetMatrix(string n, Matrix4x4 v) { m_props[n] = v; }
 		public Matrix4x4 GetMatrix(string n) { return Get(n, Matrix4x4.identity); }
 		public void SetTexture(string n, Texture v) { m_props[n] = v; }
 		public Texture GetTexture(string n) { return Get<Texture>(n, null); }
-		public void SetTextureOffset(string n, Vector2 v) { Vector4 s = ST(n); m_st[n] = new Vector4(s.x, s.y, v.x, v.y); }
-		public Vector2 GetTextureOffset(string n) { Vector4 s = ST(n); return new Vector2(s.z, s.w); }
 		public void SetTextureScale(string n, Vector2 v) { Vector4 s = ST(n); m_st[n] = new Vector4(v.x, v.y, s.z, s.w); }
-		public Vector2 GetTextureScale(string n) { Vector4 s = ST(n); return new Vector2(s.x, s.y); }
 	}
 
 	public sealed class Shader : Object
@@ -94,9 +86,6 @@ namespace UnityEngine
 		public static void SetGlobalFloat(string n, float v) { s_globals[n] = v; }
 		public static void SetGlobalVector(string n, Vector4 v) { s_globals[n] = v; }
 		public static void SetGlobalMatrix(string n, Matrix4x4 v) { s_globals[n] = v; }
-		public static float GetGlobalFloat(string n) { object v; return s_globals.TryGetValue(n, out v) && v is float ? (float)v : 0f; }
-		public static Vector4 GetGlobalVector(string n) { object v; return s_globals.TryGetValue(n, out v) && v is Vector4 ? (Vector4)v : new Vector4(); }
-		public static Matrix4x4 GetGlobalMatrix(string n) { object v; return s_globals.TryGetValue(n, out v) && v is Matrix4x4 ? (Matrix4x4)v : Matrix4x4.identity; }
 	}
 
 	public class Texture : Object

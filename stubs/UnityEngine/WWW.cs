@@ -44,7 +44,6 @@ namespace UnityEngine
 		public bool isDone { get { return m_task.IsCompleted; } }
 		public string error { get { return isDone ? m_error : null; } }
 		public string data { get { return isDone ? m_data : ""; } }
-		public string text { get { return data; } }
 
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
 

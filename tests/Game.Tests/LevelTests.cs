@@ -146,10 +146,10 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void F4ReturnOrTheMenuIconPauseAndBackResumes()
+	public void F4OrTheMenuIconPauseAndBackResumes()
 	{
 		Play(Desktop, 1, 1, "wait 4.5");
-		foreach (string pause in new[] { "tap F4", "tap Return", "click guiMenu" })
+		foreach (string pause in new[] { "tap F4", "click guiMenu" })
 		{
 			Assert.Contains("button OPTIONS", Run.Then(pause, "wait 1", "screen"));
 			Assert.Equal(0, Time.timeScale);

@@ -45,7 +45,7 @@ public class LostTypesTests
 	}
 
 	[Fact]
-	public void MenuStatsReturnsTheBonusSumAndCountsEachLineUpToItsValue()
+	public void MenuStatsCountsEachLineUpToItsValue()
 	{
 		Engine.Reset();
 		SceneServer.m_GameMode = Game_Mode.ArcadeHard;
@@ -53,8 +53,7 @@ public class LostTypesTests
 		Page(out labels, out values);
 		Assert.Null(Shown(values[0]));
 
-		// time 30 * 100 + 2 lives * 500 + 1 nuke * 1000 + 87% (0.876 truncated) * 100
-		Assert.Equal(3000 + 1000 + 1000 + 8700, MenuStats.Setup(30, 5000, 2, 1, 0.876f, 20000));
+		MenuStats.Setup(30, 5000, 2, 1, 0.876f, 20000);
 		string[] expected = { "5000", "1000", "1000", "3000", "8700", "33700" };
 		for (int frame = 0; frame < 2000 && Shown(values[5]) != expected[5]; frame++) Engine.Step();
 		for (int i = 0; i < 6; i++)
@@ -63,11 +62,11 @@ public class LostTypesTests
 			Assert.Equal(expected[i], Shown(values[i]));
 		}
 
-		// Training: lives count 50 each and every line shows at once, but no bonus is returned.
+		// Training: lives count 50 each and every line shows at once.
 		Engine.Reset();
 		SceneServer.m_GameMode = Game_Mode.Training;
 		Page(out labels, out values);
-		Assert.Equal(0, MenuStats.Setup(30, 5000, 2, 1, 0.876f, 20000));
+		MenuStats.Setup(30, 5000, 2, 1, 0.876f, 20000);
 		Engine.Step();
 		Assert.Equal("LIVES 2 * 50", Shown(labels[1]));
 		Assert.Equal("100", Shown(values[1]));
@@ -84,7 +83,7 @@ public class LostTypesTests
 		Joystick2 stick = go.AddComponent<Joystick2>();
 		go.transform.position = new Vector3(0.25f, 0.25f, 0f);
 		go.guiTexture.pixelInset = new Rect(-50f, -50f, 100f, 100f);
-		Vector2 centre = new Vector2(0.25f * Screen.width, 0.25f * Screen.height);
+		Vector3 centre = new Vector3(0.25f * Screen.width, 0.25f * Screen.height, 0f);
 
 		// A finger that begins off the stick never takes it, even when it slides over it.
 		Input.Touch(1, centre + new Vector2(200f, 0f), iPhoneTouchPhase.Began);

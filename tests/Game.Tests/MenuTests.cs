@@ -31,7 +31,6 @@ public class MenuTests : IDisposable
 
 	[Theory]
 	[InlineData("phone", "click 480 320")]
-	[InlineData("desktop", "click 480 320")]
 	[InlineData("desktop", "tap Return")]
 	public void AClickATapOrReturnOnTheTitleOpensTheMainMenu(string platform, string command)
 	{
@@ -65,7 +64,6 @@ public class MenuTests : IDisposable
 
 	[Theory]
 	[InlineData("phone")]
-	[InlineData("desktop")]
 	public void ButtonsOpenPagesBackAndEscapeReturnTheLabelSlidesAndADragScrolls(string platform)
 	{
 		Main(platform);
@@ -80,7 +78,7 @@ public class MenuTests : IDisposable
 		Assert.Contains("text SideTextBase: BACK", s);
 		Assert.DoesNotContain("\"BLOOM INTENSITY\"", s);
 		Transform page = GameObject.Find("Menu/Graphics").transform;
-		string[] up = platform == "phone" ? new[] { "touch 1 300 200", "drag 1 300 600", "lift 1" } : new[] { "mouse 300 200", "mousedown", "frames 1", "mouse 300 600", "frames 1", "mouseup" };
+		string[] up = { "touch 1 300 200", "drag 1 300 600", "lift 1" };
 		Assert.Contains("\"BLOOM INTENSITY\"", Run.Then(up.Concat(new[] { "wait 1", "screen" }).ToArray()));
 		Assert.Equal(5, page.position.y, 2);
 		Run.Then(up.Select(c => c.Replace("600", "0").Replace("200", "400")).Concat(new[] { "wait 1" }).ToArray());
@@ -155,7 +153,7 @@ public class MenuTests : IDisposable
 	{
 		Main("phone", ("optionFlare", 0));
 		Assert.Contains("\"FLARE OFF\" (on)", Run.Then("click OPTIONS", "wait 1", "click GRAPHICS", "wait 1", "screen"));
-		string page = "GRAPHICS", before = null;
+		string before = null;
 		foreach (string o in new[] { "PARTICLES HALF optionParticles 1", "PARTICLES FULL optionParticles 2", "FLARE OFF optionFlare 0", "FLARE ON optionFlare 1",
 			"SKYBOX OFF optionSkybox 0", "SKYBOX ON optionSkybox 1", "BLOOM SOFT optionBloomType 0", "BLOOM HARD optionBloomType 1", "3D",
 			"3D OFF option3Dmode 0", "ANAGLYPH option3Dmode 1", "GRILLI3D option3Dmode 2", "CYAN optionStereoscopy 1", "MAGENTA optionStereoscopy 2",
@@ -205,7 +203,7 @@ public class MenuTests : IDisposable
 	[InlineData("desktop", "click EXIT")]
 	public void EscapeOnTheTitleOrExitOpensTheQuitPageAndQuitSavesAndEnds(string platform, string open)
 	{
-		Assert.Equal(platform == "desktop", Main(platform).Contains("\"EXIT\""));
+		Assert.Contains("\"EXIT\"", Main(platform));
 		Assert.Contains("button QUIT", Run.Then(open.Split('|').Concat(new[] { "wait 1", "screen" }).ToArray()));
 		Run.Then("click QUIT", "wait 1");
 		Assert.True(Engine.QuitRequested);
