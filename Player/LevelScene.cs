@@ -69,6 +69,8 @@ public static partial class Scenes
 		salvoGun.m_nSalvoRepeats = 3; salvoGun.m_fSalvoLength = 1.5f;
 		GameObject player = Painted("Player", null, typeof(Rigidbody), typeof(SphereCollider), typeof(TrailRenderer), typeof(PlayerSpaceship));
 		player.layer = 15;
+		// The ship coasts to a stop when the stick and the boost let go.
+		player.rigidbody.drag = 1;
 		PlayerSpaceship ship = player.GetComponent<PlayerSpaceship>();
 		ship.m_trailRenderer = player.GetComponent<TrailRenderer>();
 		ship.m_audioBoost = new[] { new AudioClip() };
@@ -83,13 +85,14 @@ public static partial class Scenes
 		server.m_SFXNuke = new AudioClip();
 		server.m_Weapons = new[] { Weapon_Type.Cannon, Weapon_Type.Minigun, Weapon_Type.Bouncer };
 		Transform laser = Shot("LaserTrail"), minigun = Shot("MinigunTrail"), bouncer = Shot("BouncerTrail");
-		server.m_WeaponCannonLvls = new[] { Gun("Laser1", laser, 0.3f, 1, 20), Gun("Laser2", laser, 0.2f, 1, 30) };
-		server.m_WeaponMinigunLvls = new[] { Gun("Minigun1", minigun, 0.1f, 0.8f, 8), Gun("Minigun2", minigun, 0.07f, 0.8f, 10) };
-		server.m_WeaponBouncerLvls = new[] { Gun("Bouncer1", bouncer, 0.4f, 0.6f, 25), Gun("Bouncer2", bouncer, 0.3f, 0.6f, 30) };
-		server.m_WeaponCannonHardCore = Gun("LaserHC", laser, 0.25f, 1, 25);
-		server.m_WeaponMinigunHardCore = Gun("MinigunHC", minigun, 0.08f, 0.8f, 9);
-		server.m_WeaponBouncerHardCore = Gun("BouncerHC", bouncer, 0.35f, 0.6f, 28);
-		foreach (Weapon w in new[] { server.m_WeaponBouncerLvls[0], server.m_WeaponBouncerLvls[1], server.m_WeaponBouncerHardCore })
+		// Damage and health are on the scale of the ship's ram (200) and the nuke (up to 1000).
+		server.m_WeaponCannonLvls = new[] { Gun("Laser1", laser, 0.3f, 1, 100), Gun("Laser2", laser, 0.2f, 1, 150), Gun("Laser3", laser, 0.15f, 1, 200) };
+		server.m_WeaponMinigunLvls = new[] { Gun("Minigun1", minigun, 0.1f, 0.8f, 40), Gun("Minigun2", minigun, 0.07f, 0.8f, 50), Gun("Minigun3", minigun, 0.05f, 0.8f, 60) };
+		server.m_WeaponBouncerLvls = new[] { Gun("Bouncer1", bouncer, 0.4f, 0.6f, 125), Gun("Bouncer2", bouncer, 0.3f, 0.6f, 150), Gun("Bouncer3", bouncer, 0.25f, 0.6f, 175) };
+		server.m_WeaponCannonHardCore = Gun("LaserHC", laser, 0.25f, 1, 125);
+		server.m_WeaponMinigunHardCore = Gun("MinigunHC", minigun, 0.08f, 0.8f, 45);
+		server.m_WeaponBouncerHardCore = Gun("BouncerHC", bouncer, 0.35f, 0.6f, 140);
+		foreach (Weapon w in new[] { server.m_WeaponBouncerLvls[0], server.m_WeaponBouncerLvls[1], server.m_WeaponBouncerLvls[2], server.m_WeaponBouncerHardCore })
 		{
 			w.m_typeFire = Fire_Type.Triangle; w.m_nTrails = 3;
 			w.m_qAngleMin = Quaternion.Euler(0, 0, -15); w.m_qAngleStep = Quaternion.Euler(0, 0, 15);
@@ -100,28 +103,28 @@ public static partial class Scenes
 		Powerup points = Pickup("PowerupPoints", Powerup_Type.Points, 1000), shield = Pickup("PowerupShield", Powerup_Type.Shield, 1);
 		Powerup power = Pickup("PowerupDamage", Powerup_Type.PowerDamage, 3);
 		power.m_fVal = 10;
-		UnitStaticExplosive mine = UnitPrefab<UnitStaticExplosive>("Mine", 10, 50);
+		UnitStaticExplosive mine = UnitPrefab<UnitStaticExplosive>("Mine", 50, 50);
 		mine.gameObject.layer = 12;
 		mine.m_bExplosionDelayed = true; mine.m_fDetonationTimer = 4; mine.m_fExplosionRadius = 6;
-		Unit bomber = UnitPrefab<UnitBomber>("Bomber", 30, 300);
+		Unit bomber = UnitPrefab<UnitBomber>("Bomber", 150, 300);
 		((UnitBomber)bomber).m_BombPrefab = mine;
 		Powerup[] powerups = { life, nuke, gun, null };
-		UnitAsteroid asteroid = UnitPrefab<UnitAsteroid>("Asteroid", 20, 100);
-		UnitAsteroid asteroidSpr = UnitPrefab<UnitAsteroidSpr>("AsteroidSpr", 20, 100);
+		UnitAsteroid asteroid = UnitPrefab<UnitAsteroid>("Asteroid", 100, 100);
+		UnitAsteroid asteroidSpr = UnitPrefab<UnitAsteroidSpr>("AsteroidSpr", 100, 100);
 		asteroid.m_ChildrenAsteroid = asteroidSpr.m_ChildrenAsteroid = new Transform[0];
 		// A big asteroid that splits in two: Build makes the fragments under it, as the editor does.
-		UnitAsteroid big = UnitPrefab<UnitAsteroid>("BigAsteroid", 40, 200);
+		UnitAsteroid big = UnitPrefab<UnitAsteroid>("BigAsteroid", 200, 200);
 		big.m_ChildrenAsteroid = new[] { asteroidSpr.transform, asteroidSpr.transform };
 		big.Build();
 		Engine.MakePrefab(big.gameObject).active = true;
 		AddPhase(root.transform, powerups, null,
 			Wave(Spawner(asteroid, 3, true), Spawner(asteroidSpr, 1, false)),
-			Wave(Spawner(bomber, 1, false), Spawner(UnitPrefab<UnitCannon>("Cannon", 30, 300, enemyGun), 1, false), Spawner(mine, 1, false)));
+			Wave(Spawner(bomber, 1, false), Spawner(UnitPrefab<UnitCannon>("Cannon", 150, 300, enemyGun), 1, false), Spawner(mine, 1, false)));
 		// The supplies come across the ship from the units, all at one spot.
 		GameObject[] supplies = Array.ConvertAll(new[] { life, gun, points, shield, nuke, power }, p => Spawner(p, 1, false));
 		foreach (GameObject s in supplies) s.GetComponent<Spawn>().m_fAngleStart = 180;
 		AddPhase(root.transform, powerups, Wave(supplies),
-			Wave(Spawner(UnitPrefab<UnitRaven2>("Raven", 30, 400, enemyGun), 1, true), Spawner(UnitPrefab<UnitSentinel>("Sentinel", 30, 400, salvoGun), 1, false)),
+			Wave(Spawner(UnitPrefab<UnitRaven2>("Raven", 150, 400, enemyGun), 1, true), Spawner(UnitPrefab<UnitSentinel>("Sentinel", 150, 400, salvoGun), 1, false)),
 			Fence(Wave(Spawner(big, 2, false))));
 	}
 
@@ -240,7 +243,7 @@ public static partial class Scenes
 		u.m_WeaponsDir = new Vector3[n]; u.m_WeaponsOffset = new Vector3[n]; u.m_WeaponsDelay = new float[n]; u.m_WeaponsAngle = new float[n];
 		u.m_WeaponsFireTime = new float[n]; u.m_WeaponsSalvoTime = new float[n]; u.m_WeaponsSalvoRepeatNum = new int[n];
 		u.m_WeaponsCurrentAngle = new Quaternion[n];
-		for (int i = 0; i < n; i++) { u.m_WeaponsDir[i] = Vector3.up; u.m_WeaponsCurrentAngle[i] = Quaternion.identity; }
+		for (int i = 0; i < n; i++) { u.m_WeaponsDir[i] = Vector3.forward; u.m_WeaponsCurrentAngle[i] = Quaternion.identity; }
 		Engine.MakePrefab(go);
 		return u;
 	}

@@ -587,9 +587,9 @@ public class SceneServer : MonoBehaviour {
 			m_nCurrentMinigunLvl += 2;
 			m_nCurrentBouncerLvl += 2;
 			m_nCurrentCannonLvl += 2;
-			if(m_nCurrentMinigunLvl > m_WeaponMinigunLvls.Length) { m_nCurrentMinigunLvl = m_WeaponMinigunLvls.Length; }
-			if(m_nCurrentBouncerLvl > m_WeaponBouncerLvls.Length) { m_nCurrentBouncerLvl = m_WeaponBouncerLvls.Length; }
-			if(m_nCurrentCannonLvl > m_WeaponCannonLvls.Length) { m_nCurrentCannonLvl = m_WeaponCannonLvls.Length; }
+			if(m_nCurrentMinigunLvl > m_WeaponMinigunLvls.Length) { m_nCurrentMinigunLvl = m_WeaponMinigunLvls.Length - 1; }
+			if(m_nCurrentBouncerLvl > m_WeaponBouncerLvls.Length) { m_nCurrentBouncerLvl = m_WeaponBouncerLvls.Length - 1; }
+			if(m_nCurrentCannonLvl > m_WeaponCannonLvls.Length) { m_nCurrentCannonLvl = m_WeaponCannonLvls.Length - 1; }
 		}
 
 		for(int i=0; i<m_Weapons.Length; i++) {

@@ -36,7 +36,7 @@ public class EndingTests
 	public void MainMenuOnTheGameOverPageGoesThroughLoading_LTToTheMenu()
 	{
 		ScoreServer server = new ScoreServer(0);
-		try { Assert.Contains("button MAIN MENU", ScoreTests.Level(server, 0, 0, "wait 4.5", "tap Fire2", "wait 40", "screen")); }
+		try { Assert.Contains("button MAIN MENU", ScoreTests.Level(server, 0, 0, "wait 4.5", "tap Jump", "wait 20", "screen")); }
 		finally { server.Stop(); }
 		Run.Then("click MAIN MENU");
 		Assert.Equal("Loading_LT", Application.loadedLevelName);

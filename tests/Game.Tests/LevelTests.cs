@@ -100,18 +100,24 @@ public class LevelTests
 		Assert.Empty(Object.FindObjectsOfType(typeof(UnitAsteroid)));
 		Assert.True(gauge.GetFloat("_Cutoff") < 1, "the gauge fills");
 		float fill = gauge.GetFloat("_Cutoff");
-		Run.Then("wait 5");
+		Run.Then("wait 4");
 		Assert.True(gauge.GetFloat("_Cutoff") > fill, "the gauge cools");
 		Assert.Contains(Object.FindObjectsOfType(typeof(Unit)), u => u is UnitBomber);
 	}
 
-	[Fact]
-	public void TheRavenAndTheSentinelFightTheShieldThenALife()
+	[Theory]
+	[InlineData(1, "tap Jump")] // the rocks nuked, the cannon comes; it never moves to ram
+	[InlineData(2, "frames 1")] // the raven and the sentinel
+	public void TheUnitsShotsTakeTheShieldThenALifeOfAnIdleShip(int phase, string start)
 	{
-		Play(Desktop, 1, 2, "wait 4");
-		Assert.All(Object.FindObjectsOfType(typeof(Unit)), u => Assert.True(((Unit)u).m_bLanded || u is Spawn));
-		Assert.Contains("number guiLives: 2", Run.Then("wait 16", "screen"));
+		Play(Desktop, 1, phase, "wait 4", start);
+		Assert.All(Object.FindObjectsOfType(typeof(Unit)), u => Assert.True(((Unit)u).m_bLanded || u is Spawn || u is Powerup));
+		SceneServer server = SceneServer.GetInstance();
+		for (int i = 0; i < 300 && Ship.m_bShieldActive; i++) Run.Then("frames 1");
 		Assert.False(Ship.m_bShieldActive);
+		Assert.Equal(3, server.nLivesNum);
+		for (int i = 0; i < 300 && server.nLivesNum == 3; i++) Run.Then("frames 1");
+		Assert.Contains("number guiLives: 2", Run.Then("screen"));
 	}
 
 	[Fact]
@@ -127,7 +133,7 @@ public class LevelTests
 	[Fact]
 	public void ThePhaseEndsWithItsStatsAndBackStartsTheNext()
 	{
-		string stats = Play(Desktop, 1, 1, "wait 4", "tap Jump", "wait 5", "tap Jump", "wait 10", "screen");
+		string stats = Play(Desktop, 1, 1, "wait 4", "tap Jump", "wait 4", "tap Jump", "wait 10", "screen");
 		Assert.Contains("text Line1: LIVES 3 * 500", stats);
 		Assert.Contains("text Val1: 1500", stats);
 		Assert.Contains("button Back \"CONTINUE\"", stats);

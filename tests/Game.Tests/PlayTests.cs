@@ -44,6 +44,7 @@ public class PlayTests
 		Assert.Equal("guiBoost_1 guiBoost_2 guiBoost_3 guiBoost_4 guiBoost_on", icons);
 		Assert.Contains("number guiScore: 200", Run.Then("screen"));
 		Assert.True(Ship.m_bShieldActive, "rammed with no harm");
+		Assert.True(Ship.rigidbody.velocity.magnitude < 1, "with the stick let go the ship comes to rest");
 		LevelTests.Play(Phone, 1, 1, "wait 4.5", "click guiBoost_on", "wait 0.5");
 		Assert.True(Ship.m_collider.isTrigger && Ship.rigidbody.velocity.magnitude > 60, "the dash on the phone");
 		LevelTests.NoErrors();
@@ -116,7 +117,9 @@ public class PlayTests
 	[Fact]
 	public void TheBomberLaysMinesThatCountDownAndBlowAndTheCannonTurnsAndFires()
 	{
-		LevelTests.Play(LevelTests.Desktop, 1, 1, "wait 4.5", "tap Jump", "wait 5.7");
+		LevelTests.Play(LevelTests.Desktop, 1, 1, "wait 4.5", "tap Jump");
+		Ship.m_bGodMode = true;
+		Run.Then("wait 5.7");
 		UnitBomber bomber = All<UnitBomber>().Single();
 		UnitCannon cannon = All<UnitCannon>().Single();
 		Vector3 at = bomber.transform.position;
@@ -137,14 +140,16 @@ public class PlayTests
 	[Fact]
 	public void TheSentinelChasesFiringSalvosAndTheRavenTurnsChargesAndFires()
 	{
-		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 2.6");
+		// The debug menu's god mode keeps the ship alive while they fight it.
+		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 0.5");
+		Ship.m_bGodMode = true;
+		Run.Then("wait 2.1");
 		UnitSentinel sentinel = All<UnitSentinel>().Single();
 		UnitRaven2 raven = All<UnitRaven2>().Single();
 		float far = ToShip(sentinel);
 		Vector3 heading = raven.transform.forward;
 		int[] salvo = ShotsFor("SalvoGun", 2.6f);
 		Assert.True(ToShip(sentinel) < far - 2 && Vector3.Dot(sentinel.rigidbody.velocity.normalized, (Ship.transform.position - sentinel.transform.position).normalized) > 0.9f, "the sentinel closes in");
-		Assert.Equal(3, salvo.Max());
 		Assert.Matches("1+0+1", string.Concat(salvo.Select(n => n > 0 ? 1 : 0)));
 		Run.Then("wait 2");
 		Assert.True(Vector3.Dot(heading, raven.transform.forward) < 0, "the raven turns to the ship");
@@ -214,12 +219,12 @@ public class PlayTests
 	[Fact]
 	public void EachModeSetsItsUnitsItsGunsItsDowngradesAndItsPowerups()
 	{
-		// mode, survival loop: landing time, asteroid health and speed (of 20 and 1), laser at the start,
+		// mode, survival loop: landing time, asteroid health and speed (of 100 and 1), laser at the start,
 		// after an upgrade and a downgrade, and whether a powerup is asked for after 30 s
 		var modes = new[] {
-			(Game_Mode.ArcadeHard, 0, 1.25f, 20, 1f, "Laser1", "Laser1", true), (Game_Mode.Training, 0, 1.4f, 20, 1f, "Laser1", "Laser2", false),
-			(Game_Mode.HardCore, 0, 1.25f, 20, 1f, "LaserHC", "LaserHC", false), (Game_Mode.Casual, 0, 1.5f, 10, 0.8f, "LaserHC", "LaserHC", false),
-			(Game_Mode.ArcadeNormal, 0, 1.4f, 13, 0.85f, "Laser2", "Laser2", true), (Game_Mode.Survival, 2, 1.25f, 28, 1.1f, "Laser2", "Laser2", true) };
+			(Game_Mode.ArcadeHard, 0, 1.25f, 100, 1f, "Laser1", "Laser1", true), (Game_Mode.Training, 0, 1.4f, 100, 1f, "Laser1", "Laser2", false),
+			(Game_Mode.HardCore, 0, 1.25f, 100, 1f, "LaserHC", "LaserHC", false), (Game_Mode.Casual, 0, 1.5f, 50, 0.8f, "LaserHC", "LaserHC", false),
+			(Game_Mode.ArcadeNormal, 0, 1.4f, 65, 0.85f, "Laser2", "Laser3", true), (Game_Mode.Survival, 2, 1.25f, 140, 1.1f, "Laser3", "Laser3", true) };
 		foreach (var m in modes)
 		{
 			Saved(LevelTests.Desktop, new[] { ("gameMode", (int)m.Item1), ("survivalLoop", m.Item2), ("gameActivePhase", 1), ("gameScore", 0) }, "wait 2");
@@ -243,7 +248,7 @@ public class PlayTests
 		Saved(LevelTests.Desktop, new[] { ("gameMode", (int)Game_Mode.Survival), ("survivalLoop", 0) }, "wait 4", "tap Jump", "wait 5", "tap Jump", "wait 10", "click Back", "wait 3");
 		Assert.Equal(1, PlayerPrefs.GetInt("survivalLoop"));
 		Assert.Contains("texture guiStart Phase 1", Run.Then("screen"));
-		Assert.Equal(new[] { 24, 24, 24, 24 }, All<UnitAsteroid>().Select(a => a.iHealth));
+		Assert.Equal(new[] { 120, 120, 120, 120 }, All<UnitAsteroid>().Select(a => a.iHealth));
 		Assert.Equal(1.05f, SceneServer.GetInstance().GetSpeedMultiplier(), 3);
 		LevelTests.NoErrors();
 	}

@@ -57,8 +57,8 @@ public class ScoreTests
 		ScoreServer server = Server();
 		try
 		{
-			// With no lives left and the start boost spent, the units kill the ship.
-			string screen = Level(server, 0, 250, "wait 4.5", "tap Fire2", "wait 40", "screen");
+			// With no lives left, the nuke clears the rocks and the cannon that comes next shoots the ship.
+			string screen = Level(server, 0, 250, "wait 4.5", "tap Jump", "wait 20", "screen");
 			Assert.Contains("text GameOverText: GAME OVER", screen);
 			Assert.Contains("text ScoreVal: " + server.Uploads[0].Score + "\n", screen);
 			Assert.Equal("Ann B", server.Uploads[0].Name);
