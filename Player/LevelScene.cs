@@ -117,7 +117,8 @@ public static partial class Scenes
 		big.m_ChildrenAsteroid = new[] { asteroidSpr.transform, asteroidSpr.transform };
 		big.Build();
 		Engine.MakePrefab(big.gameObject).active = true;
-		AddPhase(root.transform, powerups, null,
+		// Big rocks, enough for steady hits to take the multiplier to x2 in phase 1.
+		AddPhase(root.transform, powerups, Wave(Spawner(big, 30, false)),
 			Wave(Spawner(asteroid, 3, true), Spawner(asteroidSpr, 1, false)),
 			Wave(Spawner(bomber, 1, false), Spawner(UnitPrefab<UnitCannon>("Cannon", 150, 300, enemyGun), 1, false), Spawner(mine, 1, false)));
 		// The supplies come across the ship from the units, all at one spot.
@@ -278,9 +279,9 @@ public static partial class Scenes
 	}
 
 	// A phase under the scene server, with one Phase per mode it serves: its waves, each killed
-	// wave starting the next, and "Finish" after the last. Supplies (powerups to pick up, which
-	// never count as killed) come with the second wave and leave with the phase.
-	static void AddPhase(Transform root, Powerup[] powerups, WaveAttributes supplies, params WaveAttributes[] waves)
+	// wave starting the next, and "Finish" after the last. A side wave (phase 1's big rocks, phase
+	// 2's supplies) comes with the second wave, outside that chain, and leaves with the phase.
+	static void AddPhase(Transform root, Powerup[] powerups, WaveAttributes side, params WaveAttributes[] waves)
 	{
 		GameObject go = Obj("Phase" + (root.childCount + 1), root);
 		GameObject finish = Obj("Finish", null, typeof(FinishLevel));
@@ -290,10 +291,10 @@ public static partial class Scenes
 			waves[i].transform.parent = go.transform;
 			waves[i].m_ActivateOnKillAll = new[] { i + 1 < waves.Length ? waves[i + 1].gameObject : finish };
 		}
-		if (supplies)
+		if (side)
 		{
-			supplies.transform.parent = go.transform;
-			waves[0].m_ActivateOnKillAll = new[] { waves[1].gameObject, supplies.gameObject };
+			side.transform.parent = go.transform;
+			waves[0].m_ActivateOnKillAll = new[] { waves[1].gameObject, side.gameObject };
 		}
 		finish.transform.parent = go.transform;
 		foreach (Game_Mode mode in new[] { Game_Mode.ArcadeHard, Game_Mode.Training, Game_Mode.HardCore })

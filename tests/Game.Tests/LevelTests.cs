@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -118,6 +119,45 @@ public class LevelTests
 		Assert.Equal(3, server.nLivesNum);
 		for (int i = 0; i < 300 && server.nLivesNum == 3; i++) Run.Then("frames 1");
 		Assert.Contains("number guiLives: 2", Run.Then("screen"));
+	}
+
+	// A player's aim for one frame: the right stick at the nearest landed unit, and the left stick
+	// toward it while it is out of reach (all let go when there is none, or when stop).
+	static void Aim(bool stop)
+	{
+		Camera cam = Camera.main;
+		Unit t = Object.FindObjectsOfType(typeof(Unit)).Cast<Unit>().Where(u => !(u is Spawn) && !(u is Powerup) && u.m_bLanded && u.iHealth > 0)
+			.OrderBy(u => (u.transform.position - Ship.transform.position).sqrMagnitude).FirstOrDefault();
+		Vector3 d = t == null || stop ? Vector3.zero : cam.WorldToScreenPoint(t.transform.position) - cam.WorldToScreenPoint(Ship.transform.position);
+		d.z = 0; d = d.normalized;
+		float fly = d.sqrMagnitude > 0 && (t.transform.position - Ship.transform.position).magnitude > 10 ? 1 : 0;
+		Run.Then(System.FormattableString.Invariant($"axis Horizontal1 {d.x}"), System.FormattableString.Invariant($"axis Vertical1 {d.y}"),
+			System.FormattableString.Invariant($"axis Horizontal {d.x * fly}"), System.FormattableString.Invariant($"axis Vertical {d.y * fly}"), "frames 1");
+	}
+
+	[Fact]
+	public void SteadyHitsInPhase1RaiseTheMultiplierThatMultipliesEachKillAndItCoolsBack()
+	{
+		// The debug menu's god mode keeps the ship alive while it shoots.
+		Play(Desktop, 1, 1, "wait 4");
+		Ship.m_bGodMode = true;
+		SceneServer server = SceneServer.GetInstance();
+		FieldInfo score = typeof(SceneServer).GetField("nScoreCurrent", BindingFlags.Instance | BindingFlags.NonPublic);
+		for (int i = 0; i < 60 * 60 && SceneServer.m_nMultLevel < 2; i++) Aim(false);
+		Assert.Contains("number guiMultiplier: 2", Run.Then("screen"));
+		// Each kill now adds twice its score.
+		int killed = 0;
+		for (int i = 0; i < 600 && killed == 0; i++)
+		{
+			Unit[] live = Object.FindObjectsOfType(typeof(Unit)).Cast<Unit>().Where(u => !(u is Spawn) && !u.m_bDestroyed).ToArray();
+			int before = (int)score.GetValue(server);
+			Aim(false);
+			killed = live.Where(u => u.m_bDestroyed).Sum(u => u.iScore);
+			if (killed > 0) Assert.Equal(before + 2 * killed, (int)score.GetValue(server));
+		}
+		Assert.True(killed > 0);
+		for (int i = 0; i < 60 * 8; i++) Aim(true);
+		Assert.Contains("number guiMultiplier: 1", Run.Then("screen"));
 	}
 
 	[Fact]

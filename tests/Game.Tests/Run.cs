@@ -13,6 +13,8 @@ public static class Run
 	public static string Play(string[] settings, params string[] commands)
 	{
 		Engine.Reset();
+		// The multiplier level is static, and a new start has it at 1.
+		SceneServer.m_nMultLevel = 1;
 		Prefs = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		PlayerPrefs.Folder = Prefs;
 		Settings.Apply(settings);
