@@ -69,9 +69,11 @@ public static partial class Scenes
 		salvoGun.m_nSalvoRepeats = 3; salvoGun.m_fSalvoLength = 1.5f;
 		GameObject player = Painted("Player", null, typeof(Rigidbody), typeof(SphereCollider), typeof(TrailRenderer), typeof(PlayerSpaceship));
 		player.layer = 15;
-		// The ship coasts to a stop when the stick and the boost let go.
+		// The ship coasts to a stop when the stick and the boost let go; against that drag the boost
+		// pushes harder, to the speeds it reaches with none (about 650 with the stick, 450 without).
 		player.rigidbody.drag = 1;
 		PlayerSpaceship ship = player.GetComponent<PlayerSpaceship>();
+		ship.m_fBoostMultiplier = 10;
 		ship.m_trailRenderer = player.GetComponent<TrailRenderer>();
 		ship.m_audioBoost = new[] { new AudioClip() };
 		ship.m_JoystickLeft = Stick("/GUI Camera/GUI/guiLStick", 100);
