@@ -247,6 +247,7 @@ public class PlayTests
 	{
 		Saved(LevelTests.Desktop, new[] { ("gameMode", (int)Game_Mode.Survival), ("survivalLoop", 0) }, "wait 4", "tap Jump", "wait 5", "tap Jump", "wait 10", "click Back", "wait 3");
 		Assert.Equal(1, PlayerPrefs.GetInt("survivalLoop"));
+		Assert.Equal(3, PlayerPrefs.GetInt("gameCannonLvl")); // the start's two levels up, saved at the phase end
 		Assert.Contains("texture guiStart Phase 1", Run.Then("screen"));
 		Assert.Equal(new[] { 120, 120, 120, 120 }, All<UnitAsteroid>().Select(a => a.iHealth));
 		Assert.Equal(1.05f, SceneServer.GetInstance().GetSpeedMultiplier(), 3);
