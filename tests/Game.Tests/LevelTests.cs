@@ -122,17 +122,16 @@ public class LevelTests
 	}
 
 	// A player's aim for one frame: the right stick at the nearest landed unit, and the left stick
-	// toward it while it is out of reach (all let go when there is none, or when stop).
-	static void Aim(bool stop)
+	// toward it while it is out of reach (both let go when there is none).
+	static void Aim()
 	{
 		Camera cam = Camera.main;
 		Unit t = Object.FindObjectsOfType(typeof(Unit)).Cast<Unit>().Where(u => !(u is Spawn) && !(u is Powerup) && u.m_bLanded && u.iHealth > 0)
 			.OrderBy(u => (u.transform.position - Ship.transform.position).sqrMagnitude).FirstOrDefault();
-		Vector3 d = t == null || stop ? Vector3.zero : cam.WorldToScreenPoint(t.transform.position) - cam.WorldToScreenPoint(Ship.transform.position);
+		Vector3 d = t == null ? Vector3.zero : cam.WorldToScreenPoint(t.transform.position) - cam.WorldToScreenPoint(Ship.transform.position);
 		d.z = 0; d = d.normalized;
-		float fly = d.sqrMagnitude > 0 && (t.transform.position - Ship.transform.position).magnitude > 10 ? 1 : 0;
-		Run.Then(System.FormattableString.Invariant($"axis Horizontal1 {d.x}"), System.FormattableString.Invariant($"axis Vertical1 {d.y}"),
-			System.FormattableString.Invariant($"axis Horizontal {d.x * fly}"), System.FormattableString.Invariant($"axis Vertical {d.y * fly}"), "frames 1");
+		float fly = t != null && (t.transform.position - Ship.transform.position).magnitude > 10 ? 1 : 0;
+		Run.Then(System.FormattableString.Invariant($"axis Horizontal1 {d.x}|axis Vertical1 {d.y}|axis Horizontal {d.x * fly}|axis Vertical {d.y * fly}|frames 1").Split('|'));
 	}
 
 	[Fact]
@@ -143,7 +142,7 @@ public class LevelTests
 		Ship.m_bGodMode = true;
 		SceneServer server = SceneServer.GetInstance();
 		FieldInfo score = typeof(SceneServer).GetField("nScoreCurrent", BindingFlags.Instance | BindingFlags.NonPublic);
-		for (int i = 0; i < 60 * 60 && SceneServer.m_nMultLevel < 2; i++) Aim(false);
+		for (int i = 0; i < 60 * 60 && SceneServer.m_nMultLevel < 2; i++) Aim();
 		Assert.Contains("number guiMultiplier: 2", Run.Then("screen"));
 		// Each kill now adds twice its score.
 		int killed = 0;
@@ -151,13 +150,12 @@ public class LevelTests
 		{
 			Unit[] live = Object.FindObjectsOfType(typeof(Unit)).Cast<Unit>().Where(u => !(u is Spawn) && !u.m_bDestroyed).ToArray();
 			int before = (int)score.GetValue(server);
-			Aim(false);
+			Aim();
 			killed = live.Where(u => u.m_bDestroyed).Sum(u => u.iScore);
 			if (killed > 0) Assert.Equal(before + 2 * killed, (int)score.GetValue(server));
 		}
 		Assert.True(killed > 0);
-		for (int i = 0; i < 60 * 8; i++) Aim(true);
-		Assert.Contains("number guiMultiplier: 1", Run.Then("screen"));
+		Assert.Contains("number guiMultiplier: 1", Run.Then("axis Horizontal1 0", "axis Vertical1 0", "axis Horizontal 0", "axis Vertical 0", "wait 8", "screen"));
 	}
 
 	[Fact]
