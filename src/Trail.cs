@@ -227,7 +227,7 @@ public class Trail : MonoBehaviour
                     Quaternion qChangeRot = Quaternion.AngleAxis(fSplitRatio, vNormalized);
 					
                     t.m_rigidbody.velocity = qChangeRot * t.m_rigidbody.velocity ; 
-					t.m_vDir = Vector3.Normalize(m_rigidbody.velocity);
+					t.m_vDir = Vector3.Normalize(t.m_rigidbody.velocity);
 					t.UpdateBillboard();
                 }
                 Destroy(this.gameObject);
@@ -274,7 +274,7 @@ public class Trail : MonoBehaviour
                     Quaternion qChangeRot = Quaternion.AngleAxis(fSplitRatio, vNormalized);
 					
                     t.m_rigidbody.velocity = qChangeRot * t.m_rigidbody.velocity;  
-					t.m_vDir = Vector3.Normalize(m_rigidbody.velocity);
+					t.m_vDir = Vector3.Normalize(t.m_rigidbody.velocity);
 					t.UpdateBillboard();
                 }
                 Destroy(this.gameObject);

@@ -101,13 +101,13 @@ public class TrailLT {
 	{
 		if(m_bDestroyed) return;
 		
-		// With fade out, width is base times TTL times 40: 4x at 0.1 s, 1x at 0.025 s, and 0 at
+		// With fade out, width is base times TTL times 10: 1x at 0.1 s, half at 0.05 s, and 0 at
 		// the end.
 		if(m_TTL <= 0.1f)
 		{
 			if(m_params.m_weapon.m_bAlphaFadeOut) // if render fade out
 			{
-				m_vScale.x = m_params.m_vScale.x * m_TTL * 40;
+				m_vScale.x = m_params.m_vScale.x * m_TTL * 10;
 				if(m_vScale.x < 0) m_vScale.x = 0;
 			}
 			DynamicMeshRenderer.instance.DrawTrail(m_vPosition,m_qRotation,m_vScale, m_uvStart, m_uvScale); // 100 us
@@ -478,6 +478,7 @@ public class TrailLT {
 		                    Quaternion qChangeRot = Quaternion.AngleAxis(fSplitRatio, m_vTmpUp);
 							Vector3 vSplitSpeed = qChangeRot * m_vSpeed;
 							TrailLT t = m_Pool.AddTrail(m_params.m_template);
+							if (t == null) break;
 							t.Setup(this, m_vPosition, vSplitSpeed, m_bPlayerOwner, m_fSpeed);
 							t.m_lastTouch = m_lastTouch; // save hit unit, so no m_lastTouch will hit the same unit
 		                }

@@ -106,7 +106,7 @@ public class TrailPool : MonoBehaviour {
 	
 	public TrailLT AddTrail(TrailLT t) {
 		
-		// A slot is filled only while fewer than NumTrails-1 are in use.
+		// A slot is filled only while fewer than NumTrails-1 are in use; a full pool hands out none.
 		if(m_nLast < NumTrails-1)
 		{
 			TrailLT tNew;
@@ -137,9 +137,10 @@ public class TrailPool : MonoBehaviour {
 			m_Trails[m_nLast] = tNew;
 			
 			tNew.Start();
+			return m_Trails[m_nLast++];
 		}
 		
-		return m_Trails[m_nLast++];
+		return null;
   	}
   	
   	private void Clone(int src_idx, int dst_idx)
@@ -250,7 +251,7 @@ public class TrailPool : MonoBehaviour {
 		for(int i=0; i<m_nLast; i++)
 			m_Trails[i].FixedUpdate(t);
 
-		for(int i=0; i<m_nLast; i++)
+		for(int i=m_nLast-1; i>=0; i--)
 		{
 			if(m_Trails[i].m_bDestroyed)
 			{

@@ -861,14 +861,14 @@ public class Unit : MonoBehaviour {
     public void SetMinMaxSpeed(float fMin, float fMax) {
         fSpeedMin = fMin * sceneServer.GetSpeedMultiplier();
         fSpeedMax = fMax * sceneServer.GetSpeedMultiplier();
-        fTargetSpeed = Random.Range(fSpeedMin, fSpeedMax) * sceneServer.GetSpeedMultiplier();
+        fTargetSpeed = Random.Range(fSpeedMin, fSpeedMax);
     }
 
     // Set unit flight speed in a vector2, considering the scene server speed multiplier
     public void SetMinMaxSpeed(Vector2 speed) {
         fSpeedMin = speed.x * sceneServer.GetSpeedMultiplier();
         fSpeedMax = speed.y * sceneServer.GetSpeedMultiplier();
-        fTargetSpeed = Random.Range(fSpeedMin, fSpeedMax) * sceneServer.GetSpeedMultiplier();
+        fTargetSpeed = Random.Range(fSpeedMin, fSpeedMax);
     }
 
     // Set the units powerup

@@ -311,6 +311,8 @@ public class UnitAsteroid : Unit
         m_fScoreModifier *= u.m_fScoreModifier;
         m_fHealthModifier *= u.m_fHealthModifier;
 
+        // Landing launches the child on its own path first, so the parent's velocity adds to it.
+        OnLanded();
         m_rigidbody.velocity += u.m_rigidbody.velocity;
         m_rigidbody.angularVelocity += u.m_rigidbody.angularVelocity;
         m_vPreviousDir = MathFast.Normalize(m_transform.position);
@@ -325,7 +327,6 @@ public class UnitAsteroid : Unit
             m_rigidbody.velocity = MathFast.Normalize(m_rigidbody.velocity) * fSpeed;
         }
         m_renderer.enabled = true;
-        OnLanded();
         StartCoroutine("ResetCollisions");
     }
 

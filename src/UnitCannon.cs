@@ -137,9 +137,11 @@ public class UnitCannon : Unit
         float extraRotationSpeed = 1.3f;
 
         // targetDiff points from the player to the turret. A negative dot means the player is
-        // behind, so the turret turns at full speed toward the side given by dotR.
+        // behind, so the turret holds its fire and turns at full speed toward the side given by
+        // dotR.
         if (dot < 0.0f)
         {
+            m_bTargetted = false;
             if (dotR > 0.0f)
                 m_fTargetRotationSpeed = -m_fRotationSpeed * extraRotationSpeed;
             else
@@ -172,9 +174,9 @@ public class UnitCannon : Unit
         // as many entries.
         int nWeap = 0;
         m_bFirePrimarySalvo = false;
-        float fwFireTimePrev = m_WeaponsFireTime[nWeap];
         foreach (Weapon w in m_Weapons)
         {
+            float fwFireTimePrev = m_WeaponsFireTime[nWeap];
             w.SetupUnit(this);
             Vector3 vDir = m_qLocalRotation * (m_WeaponsDir[nWeap]);
             if (true == w.Fire(m_transform, null, vDir, m_WeaponsFireTime[nWeap], m_WeaponsSalvoTime[nWeap], m_WeaponsDelay[nWeap], m_WeaponsSalvoRepeatNum[nWeap], m_WeaponsCurrentAngle[nWeap], m_bFirePrimary, 1.0f, 1.0f, 1.0f, m_transform.position))

@@ -1029,6 +1029,9 @@ public class UnitGenerator : Unit
             float angle = Mathf.Asin((Vector3.Distance(transform.position, m_NextGenerator.position) / (2.0f * LevelAttributes.GetInstance().orbitRadius)));
 
             m_nParts = (int)(angle * LevelAttributes.GetInstance().orbitRadius);
+            // The same floor of two parts as Start, so the mesh has a column for each point drawn.
+            if (m_nParts < 2)
+                m_nParts = 2;
 
             GenerateMesh();
         }

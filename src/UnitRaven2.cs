@@ -87,6 +87,7 @@ public class UnitRaven2 : Unit
         if (!m_bLanded)
         {
             qAngularPos = Quaternion.FromToRotation(Vector3.forward, Vector3.Normalize(m_rigidbody.position));            
+            m_vPrevPosN = Vector3.Normalize(m_rigidbody.position);
         }
 
         #region positional update
@@ -154,8 +155,6 @@ public class UnitRaven2 : Unit
                 Vector3 vUnitDir = m_rigidbody.rotation * Vector3.back;
                 float cosAngle = Vector3.Dot(vUnitDir, vFireDir);
 
-                // Only this branch sets the flag, so in range but outside the angle it keeps its
-                // last value.
                 if (cosAngle >= m_fCosFireAngle)
                 {
                     m_bIsInFireRange = true;
@@ -166,6 +165,10 @@ public class UnitRaven2 : Unit
                     Vector3 vRelativePosNormalized = Vector3.Normalize(m_rigidbody.position);
                     m_qToPlayer = Quaternion.LookRotation(vRelativePos, vRelativePosNormalized);
                     m_qToPlayer = qInvAngular * m_qToPlayer;
+                }
+                else
+                {
+                    m_bIsInFireRange = false;
                 }
             }
             else

@@ -29,6 +29,7 @@ public class Wall : MonoBehaviour
         
         m_Collider              = (BoxCollider)collider;
         m_Collider.size         = m_vSize;
+        m_bDisableCollision     = false;
 	}
 	
 	public void Clear()
@@ -44,9 +45,9 @@ public class Wall : MonoBehaviour
 
     void OnTriggerEnter( Collider col )
     {
-        // Only layer 15 reacts. The hit object receives the wall's right axis, which is
-        // perpendicular to the wall. No receiver is required.
-        if( col.gameObject.layer == 15 )
+        // Only layer 15 reacts, and not after Clear. The hit object receives the wall's right
+        // axis, which is perpendicular to the wall. No receiver is required.
+        if( col.gameObject.layer == 15 && !m_bDisableCollision )
         {
             transform.parent.gameObject.SendMessage( "PlayHitSFX", SendMessageOptions.DontRequireReceiver );
             col.gameObject.SendMessage( "HitWall", transform.right, SendMessageOptions.DontRequireReceiver );

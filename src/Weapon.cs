@@ -274,6 +274,7 @@ public class Weapon : MonoBehaviour
 		}
 
 		TrailLT t		= m_Pool.AddTrail( m_TrailLT );
+		if ( t == null ) return;
 
 		Vector3 vDirection		= qAngularPos * m_vSpeed * 20f * m_fSpeed;
 	 

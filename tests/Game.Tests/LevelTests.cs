@@ -80,6 +80,12 @@ public class LevelTests
 			Run.Then(w == 0 ? "tap Fire3" : "click " + next[w]);
 			Assert.Equal((w + 1) % 3, Ship.m_nCurrentWeapon);
 		}
+		// A full pool hands out no more shots, and the guns fire on.
+		TrailPool pool = TrailPool.GetInstance();
+		TrailLT shot = ((TrailLT[])typeof(TrailPool).GetField("m_Trails", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool))[0];
+		Assert.Null(Enumerable.Range(0, pool.NumTrails).Select(i => pool.AddTrail(shot.m_params.m_template)).ToArray().Last());
+		Run.Then("wait 1");
+		NoErrors();
 	}
 
 	[Fact]

@@ -115,7 +115,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void TheBomberLaysMinesThatCountDownAndBlowAndTheCannonTurnsAndFires()
+	public void TheBomberLaysMinesThatCountDownAndBlowAndTheCannonFiresOnlyAheadAndTurns()
 	{
 		LevelTests.Play(LevelTests.Desktop, 1, 1, "wait 4.5", "tap Jump");
 		Ship.m_bGodMode = true;
@@ -126,6 +126,22 @@ public class PlayTests
 		UnitStaticExplosive mine = All<UnitStaticExplosive>().OrderBy(m => (m.transform.position - at).magnitude).First();
 		Assert.InRange(mine.m_fDetonationTimer, 3, 4);
 		Assert.True(ShotsFor("EnemyGun", 1.2f).Max() > 0, "the cannon fires");
+		// The ship flies over the cannon that aims at it and holds a spot 6 units behind it.
+		Vector3 behind = (cannon.transform.position * 2 - Ship.transform.position).normalized * 25;
+		Camera cam = Camera.main;
+		float lastShot = 0;
+		for (int i = 0; i < 240; i++)
+		{
+			if (i == 120)
+			{
+				Assert.True(Vector3.Dot(cannon.transform.forward, Ship.transform.position - cannon.transform.position) < -5, "the ship is behind the cannon");
+				lastShot = cannon.m_WeaponsFireTime[0];
+			}
+			Vector3 d = cam.WorldToScreenPoint(behind) - cam.WorldToScreenPoint(Ship.transform.position);
+			d.z = 0; d = d.normalized * Mathf.Min(1, (Ship.transform.position - behind).magnitude / 5);
+			Run.Then(System.FormattableString.Invariant($"axis Horizontal {d.x}|axis Vertical {d.y}|frames 1").Split('|'));
+		}
+		Assert.Equal(lastShot, cannon.m_WeaponsFireTime[0]); // no shot for the last 2 s
 		Quaternion aim = cannon.transform.rotation;
 		Run.Then("axis Horizontal 0.2", "wait 2");
 		Assert.True(Quaternion.Angle(aim, cannon.transform.rotation) > 5, "the cannon turns after the ship");
@@ -148,6 +164,7 @@ public class PlayTests
 		UnitRaven2 raven = All<UnitRaven2>().Single();
 		float far = ToShip(sentinel);
 		Vector3 heading = raven.transform.forward;
+		Assert.InRange(Vector3.Dot(raven.transform.forward, raven.transform.position.normalized), -0.03f, 0.03f); // level over the surface
 		int[] salvo = ShotsFor("SalvoGun", 2.6f);
 		Assert.True(ToShip(sentinel) < far - 2 && Vector3.Dot(sentinel.rigidbody.velocity.normalized, (Ship.transform.position - sentinel.transform.position).normalized) > 0.9f, "the sentinel closes in");
 		Assert.Matches("1+0+1", string.Concat(salvo.Select(n => n > 0 ? 1 : 0)));
@@ -176,6 +193,21 @@ public class PlayTests
 		Assert.True(past > -0.3f, "the ship is back on its side");
 		Run.Then("axis Horizontal -1", "wait 1");
 		Assert.True(Vector3.Dot(Ship.transform.position, across) * side > 5, "the ship flies away");
+		LevelTests.NoErrors();
+		// Two generators half a degree apart, the beam mesh built as the editor builds it before
+		// the first one starts, draw a beam of the two parts that they count.
+		LevelTests.Play(LevelTests.Desktop, 1, 2, "wait 0.1");
+		Transform wave = GameObject.Find("Asteroids").transform.Find("Phase2").Cast<Transform>().Single(w => w.Find("Generator0"));
+		UnitGenerator[] fence = { wave.Find("Generator1").GetComponent<UnitGenerator>(), wave.Find("Generator0").GetComponent<UnitGenerator>() };
+		for (int i = 0; i < 2; i++)
+		{
+			fence[i].qAngularPos = Quaternion.Euler(10 - i * 0.5f, -20, 0);
+			fence[i].transform.position = fence[i].qAngularPos * Vector3.forward * 25;
+			fence[i].gameObject.active = true;
+		}
+		fence[1].BuildGenerator();
+		Run.Then("wait 1");
+		Assert.Equal(9, fence[1].m_generatorMesh.mesh.vertices.Length);
 		LevelTests.NoErrors();
 	}
 
@@ -233,6 +265,13 @@ public class PlayTests
 			Assert.Equal(Enumerable.Repeat(m.Item4, 4), All<UnitAsteroid>().Select(a => a.iHealth));
 			Assert.Equal(m.Item5, server.GetSpeedMultiplier(), 3);
 			Assert.Equal(m.Item1 + " " + m.Item6, m.Item1 + " " + Ship.m_Weapons[0].name);
+			// Speeds forced on a unit take the mode's multiplier once.
+			UnitAsteroid rock = All<UnitAsteroid>()[0];
+			FieldInfo target = typeof(Unit).GetField("fTargetSpeed", BindingFlags.Instance | BindingFlags.NonPublic);
+			rock.SetMinMaxSpeed(10, 10);
+			Assert.Equal(10 * m.Item5, (float)target.GetValue(rock), 3);
+			rock.SetMinMaxSpeed(new Vector2(10, 10));
+			Assert.Equal(10 * m.Item5, (float)target.GetValue(rock), 3);
 			server.UpgradeCannon();
 			server.DowngradeWeapon(0);
 			Assert.Equal(m.Item1 + " " + m.Item7, m.Item1 + " " + Ship.m_Weapons[0].name);
