@@ -37,7 +37,7 @@ public static partial class Scenes
 		}
 		LevelAttributes la = Obj("LevelAttributes", null, typeof(LevelAttributes)).GetComponent<LevelAttributes>();
 		la.orbitRadius = 25; la.spawnRadius = 40;
-		la.planet = planet.transform; la.atmosphere = atmosphere.transform; la.flareLight = sun;
+		la.planet = planet.transform; la.atmosphere = atmosphere.transform; la.flareLight = sun; la.flareAsset = new Flare();
 		la.matFlash = la.matUnits = s_mat; la.audioFX_Hit = la.audioFX_Explode = new AudioClip();
 		Obj("TrailPool", null, typeof(TrailPool)).GetComponent<TrailPool>().NumTrails = 128;
 		DynamicMeshRenderer dmr = Obj("DynamicMeshRenderer", null, typeof(DynamicMeshRenderer)).GetComponent<DynamicMeshRenderer>();

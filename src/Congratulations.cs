@@ -105,9 +105,10 @@ public class Congratulations : MonoBehaviour {
 		
 		if(m_bFadeOut)
 		{
-			// During the fade the music volume follows the fade material's alpha.
+			// During the fade the music volume follows the fade material's alpha, from the chosen
+			// music volume down.
 			Color c = m_CameraFX.gameObject.renderer.material.color;
-			audio.volume = c.a*1.0f;
+			audio.volume = c.a*PlayerPrefs.GetFloat("optionMusicVol", 70)/(100.0f);
 		}
 
 		// This one-shot guard starts the white fade and the coroutine only once, even though the

@@ -98,8 +98,9 @@ public class LevelAttributes : MonoBehaviour {
   static LevelAttributes instance;
 
   void Awake() {
-    // A flare on the assigned light replaces whatever flareAsset was set.
-    if (flareLight) flareAsset = flareLight.flare;
+    // A flare on the assigned light replaces whatever flareAsset was set; a light without one
+    // keeps it.
+    if (flareLight && flareLight.flare) flareAsset = flareLight.flare;
 
     // Enable an initial direction for the autoaim enhancer
     vAutoAimStrengthLeft = Quaternion.Euler(0,-asteroidAutoAimSpeed,0) * Vector3.forward;

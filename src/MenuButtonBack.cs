@@ -104,8 +104,8 @@ public class MenuButtonBack : MenuButton
 	{
 		m_bAnimBeam = true;
 		
-		// Glow, the beam restart and the text swap happen only on the first call after
-		// DisableBack. m_bAnimBeam is set on every call.
+		// Glow and the beam restart happen only on the first call after DisableBack. m_bAnimBeam
+		// is set and the text shown on every call, so text set while visible is shown too.
 		if (!m_bVisible) { // only once
 			m_bVisible = true;
 			
@@ -115,9 +115,9 @@ public class MenuButtonBack : MenuButton
 			// s before the beam hides.
 			m_fBeamOffset = -3.5f;
 			m_layers[1].active = true; // enable beam
-			
-			EnableSideText();
 		}
+		
+		EnableSideText();
 	}
 
 	private void Start()

@@ -309,10 +309,10 @@ public class MenuButtonSlider : MenuButton
 
 		if (m_fTouchPos < 0.05f) {
 			m_nElementPressed = 1; // first
-			m_fSliderPos = 0.0f;
+			m_fSliderPos = m_fTouchPos = 0.0f;
 		} else if (m_fTouchPos > 0.95f) {
 			m_nElementPressed = 2; // last
-			m_fSliderPos = 1.0f;
+			m_fSliderPos = m_fTouchPos = 1.0f;
 		} else {
 			m_nElementPressed = 0; // middle
 			m_fSliderPos = m_fTouchPos;

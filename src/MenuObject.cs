@@ -96,7 +96,7 @@ public class MenuObject : MonoBehaviour
 	      m_fScrollSpeed *= 0.80999994f;
 			
 	      if( v.y<m_vStartPosition.y+m_ScrollMin ) {
-		      float fDelta = v.y - m_vStartPosition.y+m_ScrollMin;
+		      float fDelta = v.y - (m_vStartPosition.y+m_ScrollMin);
 		      v.y -= fDelta*0.25f;
 	      }
 	      else if( v.y>m_vStartPosition.y+m_ScrollMax ) {
@@ -223,7 +223,7 @@ public class MenuObject : MonoBehaviour
 	      m_fScrollSpeed *= 0.8f;
 			
 	      if( v.y<m_vStartPosition.y+m_ScrollMin ) {
-		      float fDelta = v.y - m_vStartPosition.y+m_ScrollMin;
+		      float fDelta = v.y - (m_vStartPosition.y+m_ScrollMin);
 		      v.y -= fDelta*0.3f;
 	      }
 	      else if( v.y>m_vStartPosition.y+m_ScrollMax ) {

@@ -987,7 +987,7 @@ public class SceneServer : MonoBehaviour {
 		fTime = (fTime > 300.0f)?300.0f:fTime;
 		
 		
-		float fRatio = (float)TrailLT.m_nHit / (float)TrailLT.m_nFired;
+		float fRatio = (TrailLT.m_nFired > 0) ? (float)TrailLT.m_nHit / (float)TrailLT.m_nFired : 0.0f;
 		fRatio = (fRatio < 0.0f)?0.0f:fRatio;
 		fRatio = (fRatio > 1.0f)?1.0f:fRatio;
 		TrailLT.m_nHit = TrailLT.m_nFired = 0;
@@ -2331,7 +2331,7 @@ public class SceneServer : MonoBehaviour {
 			}
 			if(oldLevel > m_nMultLevel) {
 				m_fMultiplierUpgradeScale = -0.5f;
-				if(m_hudMultiplierGaugeFX.m_UpgradeSound) AudioSource.PlayClipAtPoint(m_hudMultiplierGaugeFX.m_UpgradeSound, Vector3.zero);
+				if(m_hudMultiplierGaugeFX.m_DowngradeSound) AudioSource.PlayClipAtPoint(m_hudMultiplierGaugeFX.m_DowngradeSound, Vector3.zero);
 				switch(oldLevel) {
 					case 5: m_nMultValue = (int)((m_nMult5xMin-m_nMult4xMin) * 0.95f); m_nMultValue += m_nMult4xMin; break;
 					case 4: m_nMultValue = (int)((m_nMult4xMin-m_nMult3xMin) * 0.95f); m_nMultValue += m_nMult3xMin; break;
@@ -2341,7 +2341,7 @@ public class SceneServer : MonoBehaviour {
 			}
 			else if(oldLevel < m_nMultLevel) {
 				m_fMultiplierUpgradeScale = 0.5f;
-				if(m_hudMultiplierGaugeFX.m_DowngradeSound) AudioSource.PlayClipAtPoint(m_hudMultiplierGaugeFX.m_DowngradeSound, Vector3.zero);
+				if(m_hudMultiplierGaugeFX.m_UpgradeSound) AudioSource.PlayClipAtPoint(m_hudMultiplierGaugeFX.m_UpgradeSound, Vector3.zero);
 			}
 			
 			//animate multiplier icon
@@ -2406,13 +2406,14 @@ public class SceneServer : MonoBehaviour {
 		
 		UpdateHighScore();
 		
+		// Saved first, so the reset below is what stays.
+		SaveMission();
+		
 		int restartLevel = PlayerPrefs.GetInt("startLevel", 0);
 		PlayerPrefs.SetInt("restartLevel", restartLevel);
 		PlayerPrefs.SetInt("startLevel", 0);
 		PlayerPrefs.SetInt("gameLifes", -1);
 		PlayerPrefs.SetInt("gameActivePhase", 0);
-		
-		SaveMission();
 	}
 	
 	public PlayerSpaceship GetPlayer() {

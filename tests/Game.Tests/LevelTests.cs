@@ -230,6 +230,7 @@ public class LevelTests
 	public void OptionsChangedInGameTakeEffect()
 	{
 		Play(Desktop, 1, 1, "wait 4.5", "tap F4", "wait 0.5", "click OPTIONS", "wait 1", "click SKYBOX OFF", "click AUTOCHANGE OFF", "wait 0.1");
+		Assert.NotNull(GameObject.Find("Sun").light.flare); // the flare option is on from the first start
 		Assert.Equal(CameraClearFlags.SolidColor, Camera.main.clearFlags);
 		SceneServer.GetInstance().UpgradeMinigun();
 		Assert.Equal(0, Ship.m_nCurrentWeapon);

@@ -83,6 +83,10 @@ public class MenuTests : IDisposable
 		Assert.Equal(5, page.position.y, 2);
 		Run.Then(up.Select(c => c.Replace("600", "0").Replace("200", "400")).Concat(new[] { "wait 1" }).ToArray());
 		Assert.Equal(0, page.position.y, 2);
+		// A page that may scroll 2 below its start springs back to that limit.
+		page.GetComponent<MenuObject>().m_ScrollMin = -2;
+		Run.Then(up.Select(c => c.Replace("600", "0").Replace("200", "400")).Concat(new[] { "wait 1" }).ToArray());
+		Assert.Equal(-2, page.position.y, 2);
 		Assert.Contains("\"SOUND\"", Run.Then("tap Escape", "wait 1", "screen"));
 		Assert.Contains("\"PLAY\"", Run.Then("click BACK", "wait 1", "screen"));
 		Assert.Contains("TOUCH TO CONTINUE", Run.Then("tap Escape", "wait 1", "screen"));
