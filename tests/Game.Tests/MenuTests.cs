@@ -81,11 +81,12 @@ public class MenuTests : IDisposable
 		string[] up = { "touch 1 300 200", "drag 1 300 600", "lift 1" };
 		Assert.Contains("\"BLOOM INTENSITY\"", Run.Then(up.Concat(new[] { "wait 1", "screen" }).ToArray()));
 		Assert.Equal(5, page.position.y, 2);
-		Run.Then(up.Select(c => c.Replace("600", "0").Replace("200", "400")).Concat(new[] { "wait 1" }).ToArray());
+		string[] down = up.Select(c => c.Replace("600", "0").Replace("200", "400")).Concat(new[] { "wait 1" }).ToArray();
+		Run.Then(down);
 		Assert.Equal(0, page.position.y, 2);
 		// A page that may scroll 2 below its start springs back to that limit.
 		page.GetComponent<MenuObject>().m_ScrollMin = -2;
-		Run.Then(up.Select(c => c.Replace("600", "0").Replace("200", "400")).Concat(new[] { "wait 1" }).ToArray());
+		Run.Then(down);
 		Assert.Equal(-2, page.position.y, 2);
 		Assert.Contains("\"SOUND\"", Run.Then("tap Escape", "wait 1", "screen"));
 		Assert.Contains("\"PLAY\"", Run.Then("click BACK", "wait 1", "screen"));

@@ -257,6 +257,7 @@ public class PlayTests
 			(Game_Mode.ArcadeHard, 0, 1.25f, 100, 1f, "Laser1", "Laser1", true), (Game_Mode.Training, 0, 1.4f, 100, 1f, "Laser1", "Laser2", false),
 			(Game_Mode.HardCore, 0, 1.25f, 100, 1f, "LaserHC", "LaserHC", false), (Game_Mode.Casual, 0, 1.5f, 50, 0.8f, "LaserHC", "LaserHC", false),
 			(Game_Mode.ArcadeNormal, 0, 1.4f, 65, 0.85f, "Laser2", "Laser3", true), (Game_Mode.Survival, 2, 1.25f, 140, 1.1f, "Laser3", "Laser3", true) };
+		FieldInfo target = typeof(Unit).GetField("fTargetSpeed", BindingFlags.Instance | BindingFlags.NonPublic);
 		foreach (var m in modes)
 		{
 			Saved(LevelTests.Desktop, new[] { ("gameMode", (int)m.Item1), ("survivalLoop", m.Item2), ("gameActivePhase", 1), ("gameScore", 0) }, "wait 2");
@@ -267,7 +268,6 @@ public class PlayTests
 			Assert.Equal(m.Item1 + " " + m.Item6, m.Item1 + " " + Ship.m_Weapons[0].name);
 			// Speeds forced on a unit take the mode's multiplier once.
 			UnitAsteroid rock = All<UnitAsteroid>()[0];
-			FieldInfo target = typeof(Unit).GetField("fTargetSpeed", BindingFlags.Instance | BindingFlags.NonPublic);
 			rock.SetMinMaxSpeed(10, 10);
 			Assert.Equal(10 * m.Item5, (float)target.GetValue(rock), 3);
 			rock.SetMinMaxSpeed(new Vector2(10, 10));
