@@ -184,38 +184,38 @@ public class DynamicMesh : MonoBehaviour
 
         // Corners are unit diagonals times scale: with scale 1 each corner is 1 from the centre
         // and each edge is about 1.41.
-        Vector3 m_vert0 = Vector3.Scale(Vector3.Normalize(n + dir), scale);
-        Vector3 m_vert1 = Vector3.Scale(Vector3.Normalize(n - dir), scale);
-        Vector3 m_vert2 = Vector3.Scale(Vector3.Normalize(-n - dir), scale);
-        Vector3 m_vert3 = Vector3.Scale(Vector3.Normalize(-n + dir), scale);
+        Vector3 vert0 = Vector3.Scale(Vector3.Normalize(n + dir), scale);
+        Vector3 vert1 = Vector3.Scale(Vector3.Normalize(n - dir), scale);
+        Vector3 vert2 = Vector3.Scale(Vector3.Normalize(-n - dir), scale);
+        Vector3 vert3 = Vector3.Scale(Vector3.Normalize(-n + dir), scale);
 
-        Vector2 m_uv0 = uv_start;
-        Vector2 m_uv1 = uv_start;
-        Vector2 m_uv2 = uv_start;
-        Vector2 m_uv3 = uv_start;
+        Vector2 uv0 = uv_start;
+        Vector2 uv1 = uv_start;
+        Vector2 uv2 = uv_start;
+        Vector2 uv3 = uv_start;
 
         // For start (0.25,0.5) and scale (0.25,0.25) the UVs are: corner 0 (0.5,0.75), corner 1
         // (0.5,0.5), corner 2 (0.25,0.5), corner 3 (0.25,0.75).
-        m_uv0.x += uv_scale.x;
-        m_uv1.x += uv_scale.x;
-        m_uv0.y += uv_scale.y;
-        m_uv3.y += uv_scale.y;
+        uv0.x += uv_scale.x;
+        uv1.x += uv_scale.x;
+        uv0.y += uv_scale.y;
+        uv3.y += uv_scale.y;
 
-        m_vertices[v] = m_vert0 + pos;
+        m_vertices[v] = vert0 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv0;
+        m_uv[v++] = uv0;
 
-        m_vertices[v] = m_vert1 + pos;
+        m_vertices[v] = vert1 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv1;
+        m_uv[v++] = uv1;
 
-        m_vertices[v] = m_vert2 + pos;
+        m_vertices[v] = vert2 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv2;
+        m_uv[v++] = uv2;
 
-        m_vertices[v] = m_vert3 + pos;
+        m_vertices[v] = vert3 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv3;
+        m_uv[v++] = uv3;
 
         m_spritesNum++;
     }
@@ -232,36 +232,36 @@ public class DynamicMesh : MonoBehaviour
         Vector3 toCamera = Vector3.Normalize(m_cameraPos - pos);
         Vector3 n = Vector3.Cross(toCamera, m_cameraUp);
 
-        Vector3 m_vert0 = Vector3.Scale(Vector3.Normalize(n + m_cameraUp), scale);
-        Vector3 m_vert1 = Vector3.Scale(Vector3.Normalize(n - m_cameraUp), scale);
-        Vector3 m_vert2 = Vector3.Scale(Vector3.Normalize(-n - m_cameraUp), scale);
-        Vector3 m_vert3 = Vector3.Scale(Vector3.Normalize(-n + m_cameraUp), scale);
+        Vector3 vert0 = Vector3.Scale(Vector3.Normalize(n + m_cameraUp), scale);
+        Vector3 vert1 = Vector3.Scale(Vector3.Normalize(n - m_cameraUp), scale);
+        Vector3 vert2 = Vector3.Scale(Vector3.Normalize(-n - m_cameraUp), scale);
+        Vector3 vert3 = Vector3.Scale(Vector3.Normalize(-n + m_cameraUp), scale);
 
-        Vector2 m_uv0 = uv_start;
-        Vector2 m_uv1 = uv_start;
-        Vector2 m_uv2 = uv_start;
-        Vector2 m_uv3 = uv_start;
+        Vector2 uv0 = uv_start;
+        Vector2 uv1 = uv_start;
+        Vector2 uv2 = uv_start;
+        Vector2 uv3 = uv_start;
 
-        m_uv0.x += uv_scale.x;
-        m_uv1.x += uv_scale.x;
-        m_uv0.y += uv_scale.y;
-        m_uv3.y += uv_scale.y;
+        uv0.x += uv_scale.x;
+        uv1.x += uv_scale.x;
+        uv0.y += uv_scale.y;
+        uv3.y += uv_scale.y;
 
-        m_vertices[v] = m_vert0 + pos;
+        m_vertices[v] = vert0 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv0;
+        m_uv[v++] = uv0;
 
-        m_vertices[v] = m_vert1 + pos;
+        m_vertices[v] = vert1 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv1;
+        m_uv[v++] = uv1;
 
-        m_vertices[v] = m_vert2 + pos;
+        m_vertices[v] = vert2 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv2;
+        m_uv[v++] = uv2;
 
-        m_vertices[v] = m_vert3 + pos;
+        m_vertices[v] = vert3 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv3;
+        m_uv[v++] = uv3;
 
         m_spritesNum++;
     }
@@ -279,39 +279,36 @@ public class DynamicMesh : MonoBehaviour
 
         int v = m_spritesNum * 4;
 
-        Vector3 toCamera = Vector3.Normalize(m_cameraPos - pos);
-        Vector3 n = Vector3.Cross(toCamera, m_cameraUp);
+        Vector3 vert0 = rotation * Vector3.Scale(m_verticesBase[0], scale);
+        Vector3 vert1 = rotation * Vector3.Scale(m_verticesBase[1], scale);
+        Vector3 vert2 = rotation * Vector3.Scale(m_verticesBase[2], scale);
+        Vector3 vert3 = rotation * Vector3.Scale(m_verticesBase[3], scale); 
 
-        Vector3 m_vert0 = rotation * Vector3.Scale(m_verticesBase[0], scale);
-        Vector3 m_vert1 = rotation * Vector3.Scale(m_verticesBase[1], scale);
-        Vector3 m_vert2 = rotation * Vector3.Scale(m_verticesBase[2], scale);
-        Vector3 m_vert3 = rotation * Vector3.Scale(m_verticesBase[3], scale); 
+        Vector2 uv0 = uv_start;
+        Vector2 uv1 = uv_start;
+        Vector2 uv2 = uv_start;
+        Vector2 uv3 = uv_start;
 
-        Vector2 m_uv0 = uv_start;
-        Vector2 m_uv1 = uv_start;
-        Vector2 m_uv2 = uv_start;
-        Vector2 m_uv3 = uv_start;
+        uv0.x += uv_scale.x;
+        uv1.x += uv_scale.x;
+        uv0.y += uv_scale.y;
+        uv3.y += uv_scale.y;
 
-        m_uv0.x += uv_scale.x;
-        m_uv1.x += uv_scale.x;
-        m_uv0.y += uv_scale.y;
-        m_uv3.y += uv_scale.y;
-
-        m_vertices[v] = m_vert0 + pos;
+        m_vertices[v] = vert0 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv0;
+        m_uv[v++] = uv0;
 
-        m_vertices[v] = m_vert1 + pos;
+        m_vertices[v] = vert1 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv1;
+        m_uv[v++] = uv1;
 
-        m_vertices[v] = m_vert2 + pos;
+        m_vertices[v] = vert2 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv2;
+        m_uv[v++] = uv2;
 
-        m_vertices[v] = m_vert3 + pos;
+        m_vertices[v] = vert3 + pos;
         m_colors[v] = color;
-        m_uv[v++] = m_uv3;
+        m_uv[v++] = uv3;
 
         m_spritesNum++;
     }

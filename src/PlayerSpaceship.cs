@@ -49,7 +49,7 @@ public class PlayerSpaceship : MonoBehaviour
     private bool m_bFirePrimary;
     private Vector3 m_vFireDir;
     private int m_nPowerDmgMult = 1;
-    private float m_nPowerDmgTTL;
+    private float m_fPowerDmgTTL;
     private float m_fBoostExtend = 2.0f;
     private float m_fInitialRadius = 1;
     private float m_fInitialMass = 1;
@@ -246,7 +246,7 @@ public class PlayerSpaceship : MonoBehaviour
         UpdateNukesIcon(sceneServer.GetNukesNum());
         UpdateWeaponIcons();
 
-        GameObject guicameraObject = (GameObject)transform.Find("/GUI Camera").gameObject;
+        GameObject guicameraObject = transform.Find("/GUI Camera").gameObject;
         m_camGUI = (Camera)guicameraObject.GetComponent(typeof(Camera));
 
         m_GUI = GameObject.Find("/GUI Camera/GUI");
@@ -361,7 +361,7 @@ public class PlayerSpaceship : MonoBehaviour
 
         foreach (iPhoneTouch touch in iPhoneInput.touches)
         {
-            Vector3 touchPos = (Vector3)touch.position;
+            Vector3 touchPos = touch.position;
             if (touch.phase == iPhoneTouchPhase.Began)
             {
                 if (CheckButtons(touchPos))
@@ -456,10 +456,10 @@ public class PlayerSpaceship : MonoBehaviour
         FixedUpdate2(Time.deltaTime);
 
         // When the power-damage timer runs out, the multiplier returns to 1.
-        if (m_nPowerDmgTTL > 0)
+        if (m_fPowerDmgTTL > 0)
         {
-            m_nPowerDmgTTL -= Time.deltaTime;
-            if (m_nPowerDmgTTL <= 0)
+            m_fPowerDmgTTL -= Time.deltaTime;
+            if (m_fPowerDmgTTL <= 0)
             {
                 m_nPowerDmgMult = 1;
             }
@@ -1111,7 +1111,7 @@ public class PlayerSpaceship : MonoBehaviour
                 //Fired
                 if (fOldFire != m_WeaponsFireTime[i])
                 {
-                    if (m_nPowerDmgTTL > 0)
+                    if (m_fPowerDmgTTL > 0)
                     {
                         m_GlowScale = m_GlowScaleInit * 3;
                     }
@@ -1253,7 +1253,7 @@ public class PlayerSpaceship : MonoBehaviour
         sceneServer.m_bAllowPause = false;
         SetControllable(false);
         m_bIndestructible = true;
-        m_nPowerDmgTTL = 0;
+        m_fPowerDmgTTL = 0;
         m_nPowerDmgMult = 1;
         sceneServer.ResetMutiplier();
         sceneServer.nLivesNum = 0;
@@ -1270,7 +1270,7 @@ public class PlayerSpaceship : MonoBehaviour
             sceneServer.m_bAllowPause = false;
             SetControllable(false);
     		m_bIndestructible = true;
-            m_nPowerDmgTTL = 0;
+            m_fPowerDmgTTL = 0;
             m_nPowerDmgMult = 1;
             sceneServer.ResetMutiplier();
             m_fBoostLerp = 1;
@@ -1482,7 +1482,7 @@ public class PlayerSpaceship : MonoBehaviour
     public void SetPowerDmg(float fTime, int nMult)
     {
         m_nPowerDmgMult = nMult;
-        m_nPowerDmgTTL = fTime;
+        m_fPowerDmgTTL = fTime;
     }
 
     public void CreateWeapons(int num)

@@ -147,8 +147,8 @@ public class TrailPool : MonoBehaviour {
   	{
   		TrailLT src, dst;
   		
-  		src = (TrailLT) m_Trails[Mathf.Clamp(src_idx, 0, m_nLast-1) ];
-  		dst = (TrailLT) m_Trails[Mathf.Clamp(dst_idx, 0, m_nLast-1) ];
+  		src = m_Trails[Mathf.Clamp(src_idx, 0, m_nLast-1) ];
+  		dst = m_Trails[Mathf.Clamp(dst_idx, 0, m_nLast-1) ];
 		
   		dst.m_params = src.m_params;
   		

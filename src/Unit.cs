@@ -379,7 +379,7 @@ public class Unit : MonoBehaviour {
             }
         }
 
-	if((bool)m_GlowMesh)
+	if(m_GlowMesh)
 	{
 		// Expects at least four UVs and takes the bounding box of the first four. Example:
 		// (0.5,0), (1,0), (0.5,0.5), (1,0.5) give start (0.5,0) and scale (0.5,0.5).
@@ -905,7 +905,7 @@ public class Unit : MonoBehaviour {
             ApplyDamage(100);
 			CheckDestroyed();
         } else {
-            ((Collider)p.m_collider).isTrigger = false;
+            p.m_collider.isTrigger = false;
         }
     }
 
@@ -922,7 +922,7 @@ public class Unit : MonoBehaviour {
 		// damage 100, an object 5 units away gets (100 - 25) / 100 = 0.75, so 75 damage. The int
 		// cast truncates.
 		float	fBlastRadiusDistance = fBlastRadius * fBlastRadius;
-		int		fBlastDamage = levelAttributes.staticObjectsBlastDamage;
+		int		nBlastDamage = levelAttributes.staticObjectsBlastDamage;
 
 		// Only scene slots below m_nUnitLast are scanned. Empty slots and units not on layer 12
 		// are skipped.
@@ -937,7 +937,7 @@ public class Unit : MonoBehaviour {
 					fDistance = (fBlastRadiusDistance - fDistance) / fBlastRadiusDistance;
                 	fDistance = Mathf.Clamp(fDistance, 0, 1.0f);
 
-					int nDamage = (int)(fBlastDamage * fDistance);
+					int nDamage = (int)(nBlastDamage * fDistance);
 					
                     pUnit.ApplyDamage(nDamage);
 				}

@@ -77,12 +77,12 @@ public class WaveAttributes : MonoBehaviour
 				}
 			}
 		}
-		int m_nTotalObjects = m_pPhase.GetObjectsNum();
+		int nTotalObjects = m_pPhase.GetObjectsNum();
 
 		
 		// waves can be lost if no more space for them. It is possible that the wave will be
 		// inactive forewer. It is possible to add spawn location delay.
-		if(sceneServer.m_bSpawnBlocked || m_nTotalObjects >= sceneServer.m_nMaxUnits || (m_nTotalObjects + m_nUnitsCount) >= sceneServer.m_nMaxWaveUnits)
+		if(sceneServer.m_bSpawnBlocked || nTotalObjects >= sceneServer.m_nMaxUnits || (nTotalObjects + m_nUnitsCount) >= sceneServer.m_nMaxWaveUnits)
 		{
 			// While blocked, the time limit and kill checks below also wait.
 			return;

@@ -300,7 +300,7 @@ public class Weapon : MonoBehaviour
 	    Physics.IgnoreCollision( t.collider, pOwner.collider );
         // Costs one IgnoreCollision per existing projectile for every bullet made.
         foreach ( Transform i in m_projectiles )
-		    Physics.IgnoreCollision( t.collider, ((Collider)i.collider) );
+		    Physics.IgnoreCollision( t.collider, i.collider );
 
 		t.m_transform.parent = m_projectiles;
         t.Setup( this );
@@ -325,7 +325,7 @@ public class Weapon : MonoBehaviour
 	        a[i] = t;
 	        Physics.IgnoreCollision( t.collider, pOwner.collider );
 		    foreach ( Transform child in m_projectiles )
-			    Physics.IgnoreCollision( t.collider, ((Collider)child.collider) );
+			    Physics.IgnoreCollision( t.collider, child.collider );
 	
 	        t.m_transform.parent = m_projectiles;
 	        t.Setup( this );
