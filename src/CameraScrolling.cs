@@ -138,7 +138,7 @@ public class CameraScrolling : MonoBehaviour {
     // Option 100 gives 100-20=80 and option 0 gives 100. If GetAspect returns 1.5, option 100
     // gives 80-22.5=57.5.
     float fZoom = Mathf.Clamp(PlayerPrefs.GetFloat("optionCameraZoom", 100.0f), 0.0f, 100.0f);
-    fZoom = 100.0f - (float)(20.0f*fZoom*0.01f);
+    fZoom = 100.0f - 20.0f*fZoom*0.01f;
     m_fFovStart = m_fFovTarget = fZoom - Device.m_instance.GetAspect()*15.0f;
 
     camera.fieldOfView = m_fFovTarget;
@@ -314,13 +314,13 @@ public class CameraScrolling : MonoBehaviour {
 
       // Mode 2 selects the Grilli3D shader. Otherwise optionStereoscopy 2 gives green-magenta, and
       // any other value, including 0 when unset, gives red-cyan.
-      int m3DMode = PlayerPrefs.GetInt("option3Dmode");
-      if (m3DMode==2) {
+      int n3DMode = PlayerPrefs.GetInt("option3Dmode");
+      if (n3DMode==2) {
         m_anaglyphMaterial.shader = m_shaderGrilli3D;
       } else {
-        int m_stereoscopy = PlayerPrefs.GetInt("optionStereoscopy");
+        int nStereoscopy = PlayerPrefs.GetInt("optionStereoscopy");
 
-        if (m_stereoscopy==2) {
+        if (nStereoscopy==2) {
           m_anaglyphMaterial.shader = m_shaderAnaglyphGreenMagenta;
         } else {
           m_anaglyphMaterial.shader = m_shaderAnaglyphRedCyan;

@@ -45,14 +45,14 @@ public class HUDIcon : MonoBehaviour
             };
 
             Vector2[] uv = new Vector2[4];
-            Vector3 m_uvstart = m_UVStart;
+            Vector3 uv_start = m_UVStart;
             // m_UVStart is measured from the top, so V is flipped and the rect runs downward:
             // start y 0.25 with scale 0.25 spans v 0.75 down to 0.5.
-            m_uvstart.y = (1.0f - m_uvstart.y);
-            uv[0] = m_uvstart;
-            uv[1] = m_uvstart;
-            uv[2] = m_uvstart;
-            uv[3] = m_uvstart;
+            uv_start.y = (1.0f - uv_start.y);
+            uv[0] = uv_start;
+            uv[1] = uv_start;
+            uv[2] = uv_start;
+            uv[3] = uv_start;
 
             uv[0].x += m_UVScale.x;
             uv[1].x += m_UVScale.x;

@@ -57,8 +57,8 @@ public class HUDText : MonoBehaviour
             rayDir = Vector3.Normalize(rayDir);
 
             // Only layers 9 and 10 hide the label.
-            int newLayer = 1 << 9 | 1 << 10;
-            if (Physics.Raycast(p1, rayDir, dist, newLayer))
+            int nLayerMask = 1 << 9 | 1 << 10;
+            if (Physics.Raycast(p1, rayDir, dist, nLayerMask))
             {
                 renderer.enabled = false;
             }

@@ -187,7 +187,7 @@ public class Highscores : MonoBehaviour {
             TextMesh textmesh;
             textmesh = (TextMesh)m_PlayerNames.GetComponent(typeof(TextMesh));
             textmesh.text = string.Empty;
-            for(int i=0;i<(int)(table.m_nEntrys);i++)
+            for(int i=0;i<table.m_nEntrys;i++)
             {
                 textmesh.text += table.m_Element[i].m_sName + "\n";
             }
@@ -213,7 +213,7 @@ public class Highscores : MonoBehaviour {
         {
             TextMesh textmesh = (TextMesh)m_PlayerScores.GetComponent(typeof(TextMesh));
             textmesh.text = string.Empty;
-            for(int i=0;i<(int)(table.m_nEntrys);i++)
+            for(int i=0;i<table.m_nEntrys;i++)
             {
                 textmesh.text += table.m_Element[i].m_nScore.ToString() + "\n";
             }
@@ -260,7 +260,6 @@ public class Highscores : MonoBehaviour {
                     m_ErrorText.SetActiveRecursively(false);
                     if (m_ErrorButton)
                     {
-                        MenuButton meb = (MenuButton)m_ErrorButton.GetComponent(typeof(MenuButton));
                         m_ErrorButton.SetActiveRecursively(false);
                     }
                 }
@@ -287,7 +286,6 @@ public class Highscores : MonoBehaviour {
                 }
                 if (m_ErrorButton)
                 {
-                    MenuButton meb = (MenuButton)m_ErrorButton.GetComponent(typeof(MenuButton));
                     m_ErrorButton.SetActiveRecursively(false);
                 }
             }

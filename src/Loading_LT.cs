@@ -13,12 +13,12 @@ public class Loading_LT : MonoBehaviour
 		// Waits one frame before reading the choice and loading.
 		yield return 0;
 
-		int m_nSelectedLevel = PlayerPrefs.GetInt("startLevel");
+		int nSelectedLevel = PlayerPrefs.GetInt("startLevel");
 
 		// Reset so the next scene does not start with a paused or scaled clock.
 		Time.timeScale = 1;
 		// Only level 2 goes elsewhere; a missing key reads 0 and leads to the menu.
-		if(m_nSelectedLevel == 2) // ICE
+		if(nSelectedLevel == 2) // ICE
 		{
 			Application.LoadLevel("Congratulations_ICE");
 		}

@@ -62,7 +62,7 @@ public class MenuButtonBack : MenuButton
 
 		// Shows the side text at x 0 and parks the base text at x -2, hidden. EnableSideText does
 		// the exact reverse.
-		if ((bool)m_SideText) {
+		if (m_SideText) {
 			Vector3 pos = m_SideText.localPosition;
 			pos.x = 0.0f;
 			m_SideText.localPosition = pos;
@@ -82,7 +82,7 @@ public class MenuButtonBack : MenuButton
 		pos.y = 3.0f;
 		m_layers[1].transform.localPosition = pos;
 		
-		if ((bool)m_SideText) {
+		if (m_SideText) {
 			// Copy the label first, so the base mesh shows the current text when it takes over.
 			m_textMeshBackBase.text = m_textMeshBack.text;
 

@@ -47,7 +47,7 @@ public class MenuButtonSlider : MenuButton
 		
 		m_nElementPressed = -1;
 		
-		if ((bool)m_transform) {
+		if (m_transform) {
 			Vector3 pos = m_vPosition;
 			pos.x = 4.0f;
 			m_transform.localPosition = pos;
@@ -166,7 +166,7 @@ public class MenuButtonSlider : MenuButton
 
 		if (m_sliderType == SliderType.GFX_CameraFOV) {
 			CameraScrolling cs = (CameraScrolling)Camera.main.GetComponent(typeof(CameraScrolling));
-			if ((bool)cs) {
+			if (cs) {
 				cs.ResetZoom();
 			}
 		}
@@ -281,7 +281,7 @@ public class MenuButtonSlider : MenuButton
 		}
 
 		BoxCollider coll = (BoxCollider)collider;
-		if ((bool)coll) {
+		if (coll) {
 			// Adds 0.2 to each axis of the collider so presses near the edge still register.
 			coll.size += Vector3.one * 0.2f;
 		}

@@ -159,7 +159,7 @@ public class MenuFailed : MonoBehaviour
 	public void SetText(String sText)
 	{
 		m_TextMesh.text = sText;
-		if ((bool)m_TextMesh_shadow) {
+		if (m_TextMesh_shadow) {
 			m_TextMesh_shadow.text = sText;
 		}
 	}
@@ -219,8 +219,8 @@ public class MenuFailed : MonoBehaviour
 
 			// Truncated, so once the count reaches the score the exact score is shown instead of
 			// the overshoot. Resetting to 0 restarts the count for the next line.
-			Int32 fCurScore = (Int32)m_fCurrentScore;
-			if (fCurScore >= m_Scores[m_nCurrentLayer]) {
+			Int32 nCurScore = (Int32)m_fCurrentScore;
+			if (nCurScore >= m_Scores[m_nCurrentLayer]) {
 				m_fCurrentScore = 0.0f;
 				String szScore = m_Scores[m_nCurrentLayer].ToString();
 				m_LayersVal_text[m_nCurrentLayer].text = szScore;
@@ -232,7 +232,7 @@ public class MenuFailed : MonoBehaviour
 					m_Menu.SlideInBack();
 				}
 			} else {
-				String szScore = fCurScore.ToString();
+				String szScore = nCurScore.ToString();
 				m_LayersVal_text[m_nCurrentLayer].text = szScore;
 				m_LayersVal_shadow[m_nCurrentLayer].text = szScore;
 			}

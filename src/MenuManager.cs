@@ -31,7 +31,7 @@ public class MenuManager : MonoBehaviour {
     public MenuObject m_menuPlayerName;
     public MenuObject m_menuQuit;
 
-    private static MenuStartType m_typeStartMenu = 0;
+    private static MenuStartType m_typeStartMenu = MenuStartType.Main;
 
     public GameObject[] m_FrameLayers;
     public AudioClip[] m_Sounds;

@@ -214,7 +214,7 @@ public class MenuObject : MonoBehaviour
 	      if( fPos!=m_fScrollPrevPos ) {
 		      float fDelta = fPos-m_fScrollPrevPos;
 		      m_fScrollPrevPos = fPos;
-		      m_fScrollSpeed = (fDelta)/(((float)Screen.height)*0.5f);
+		      m_fScrollSpeed = fDelta/(Screen.height*0.5f);
 	      }
 	    }
       if( m_fScrollSpeed<float.Epsilon || m_fScrollSpeed>-float.Epsilon ) {  
@@ -448,10 +448,10 @@ public class MenuObject : MonoBehaviour
     int nMaxLevels=5;
     if( nPhase>nMaxLevels ) {
       PlayerPrefs.SetInt("gameActivePhase",1);
-      if( PlayerPrefs.GetInt("gameMode",0)==0 ) {
+      if( PlayerPrefs.GetInt("gameMode",0)==(int)Game_Mode.ArcadeHard ) {
         PlayerPrefs.SetInt("unlockedHardcore",1);
       }
-      if( PlayerPrefs.GetInt("gameMode",0)==5 ) {
+      if( PlayerPrefs.GetInt("gameMode",0)==(int)Game_Mode.Survival ) {
         int survivalLoop=PlayerPrefs.GetInt("survivalLoop",0);
         survivalLoop+=1;
         PlayerPrefs.SetInt("survivalLoop",survivalLoop);
@@ -498,13 +498,13 @@ public class MenuObject : MonoBehaviour
       m_nSelectedLevel = 0;
     }
     if( m_nSelectedLevel>nMaxLevels ) {
-      if( PlayerPrefs.GetInt("gameMode",0)>=2 ) {
+      if( PlayerPrefs.GetInt("gameMode",0)>=(int)Game_Mode.HardCore ) {
 	      Time.timeScale = 1.0f;
 	      Application.LoadLevel("Congratulations");
 		    yield break;
       }
       m_nSelectedLevel-=nMaxLevels;
-      PlayerPrefs.SetInt("gameMode",2);
+      PlayerPrefs.SetInt("gameMode",(int)Game_Mode.HardCore);
       PlayerPrefs.SetInt("startLevel",m_nSelectedLevel);
     }
     if( m_nSelectedLevel>0 ) {
@@ -562,7 +562,7 @@ public class MenuObject : MonoBehaviour
       }
       string name = PlayerPrefs.GetString("HighPlayer" + nMode.ToString(),"player");
       string id = SystemInfo.deviceUniqueIdentifier;
-      int score = PlayerPrefs.GetInt("HighScore" + nMode.ToString(),(int)0);
+      int score = PlayerPrefs.GetInt("HighScore" + nMode.ToString(),0);
       string crc = GetMD5HashString("SALT_PREFIX_PLACEHOLDER" + nModeHS + name + id + score + "SALT_SUFFIX_PLACEHOLDER");
 
       string highscore_url = "http://scores.example/hiscore1.php?playerName=" + WWW.EscapeURL(name) + "&score=" + score + "&crc=" + crc + "&game=" + nModeHS + "&id=" + id;

@@ -10,21 +10,21 @@ public class MenuPlanetMaskFX : MonoBehaviour
     void OnEnable()
     {
         // This changes the shared material, so every renderer using it shows the same frame.
-        renderer.sharedMaterial.mainTexture = (Texture)m_MaskTextures[0];
+        renderer.sharedMaterial.mainTexture = m_MaskTextures[0];
         m_bChangePlanet = true;
         m_fAnimFrame = 0;
     }
 
     void Start()
     {
-        renderer.sharedMaterial.mainTexture = (Texture)m_MaskTextures[0];
+        renderer.sharedMaterial.mainTexture = m_MaskTextures[0];
         m_bChangePlanet = true;
         m_fAnimFrame = 0;
     }
 
     void LaunchFX()
     {
-        renderer.sharedMaterial.mainTexture = (Texture)m_MaskTextures[0];//for Start FX
+        renderer.sharedMaterial.mainTexture = m_MaskTextures[0];//for Start FX
         m_fAnimFrame = 0;
         m_bChangePlanet = true;
     }
@@ -43,7 +43,7 @@ public class MenuPlanetMaskFX : MonoBehaviour
             {
                 nTextureId = 0;
                 m_bChangePlanet = false;
-                renderer.sharedMaterial.mainTexture = (Texture)m_MaskTextures[nTextureId];
+                renderer.sharedMaterial.mainTexture = m_MaskTextures[nTextureId];
 
                 gameObject.active = false;
             }
@@ -51,7 +51,7 @@ public class MenuPlanetMaskFX : MonoBehaviour
             {
                 m_fAnimFrame += m_AnimSpeed * Time.deltaTime;
             }
-            renderer.sharedMaterial.mainTexture = (Texture)m_MaskTextures[nTextureId];
+            renderer.sharedMaterial.mainTexture = m_MaskTextures[nTextureId];
         }
     }
 }

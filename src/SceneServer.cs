@@ -630,8 +630,8 @@ public class SceneServer : MonoBehaviour {
 			m_MenuManager.TurnOff();
 		}
 		
-		AudioListener.volume = (float)PlayerPrefs.GetFloat("optionSFXVol", 70.0f) / 100.0f;
-		audio.volume = (float)PlayerPrefs.GetFloat("optionMusicVol", 70.0f) / 100.0f;
+		AudioListener.volume = PlayerPrefs.GetFloat("optionSFXVol", 70.0f) / 100.0f;
+		audio.volume = PlayerPrefs.GetFloat("optionMusicVol", 70.0f) / 100.0f;
 
 		m_fMusicVolume = m_fMusicVolumeOld = audio.volume;
 
@@ -770,9 +770,8 @@ public class SceneServer : MonoBehaviour {
 				//on loop level number must be incremented, so we can
 				//go back to level 0 after beating last level
 				int o = PlayerPrefs.GetInt("startLevel")+1;
-				int unlockedo = o;
-				if(PlayerPrefs.GetInt("unlockedLevelCasual") < unlockedo) {
-					PlayerPrefs.SetInt("unlockedLevelCasual", unlockedo);
+				if(PlayerPrefs.GetInt("unlockedLevelCasual") < o) {
+					PlayerPrefs.SetInt("unlockedLevelCasual", o);
 				}
 				//store next level to start
 				PlayerPrefs.SetInt("startLevel", o);
@@ -781,9 +780,8 @@ public class SceneServer : MonoBehaviour {
 				//on loop level number must be incremented, so we can
 				//go back to level 0 after beating last level
 				int o = PlayerPrefs.GetInt("startLevel")+1;
-				int unlockedo = o;
-				if(PlayerPrefs.GetInt("unlockedLevel") < unlockedo) {
-					PlayerPrefs.SetInt("unlockedLevel", unlockedo);
+				if(PlayerPrefs.GetInt("unlockedLevel") < o) {
+					PlayerPrefs.SetInt("unlockedLevel", o);
 				}
 				//store next level to start
 				PlayerPrefs.SetInt("startLevel", o);
@@ -1290,7 +1288,7 @@ public class SceneServer : MonoBehaviour {
 		GUILayout.Box("Color mode", GUILayout.Width(100) );
 		int iVal = StereoCam.m_nColorMode;
 		iVal = GUILayout.SelectionGrid (StereoCam.m_nColorMode, texts, texts.Length);
-		if(iVal != StereoCam.m_nColorMode) StereoCam.m_nColorMode = (int)iVal*2;
+		if(iVal != StereoCam.m_nColorMode) StereoCam.m_nColorMode = iVal*2;
 		GUILayout.EndHorizontal();
 		
 		GUILayout.BeginHorizontal();
@@ -1309,7 +1307,7 @@ public class SceneServer : MonoBehaviour {
 			
 			int st = 0;
 			if(cameraScrolling.m_bStereo) st = 1;
-			PlayerPrefs.SetInt("gameStereoscopic", (int)st);
+			PlayerPrefs.SetInt("gameStereoscopic", st);
 		}
 		GUILayout.EndHorizontal();
 		
@@ -2173,7 +2171,7 @@ public class SceneServer : MonoBehaviour {
 			bLivesChanged = false;
 			
 			if(nLivesNum >= 0) {
-				m_hudNumLives.SetVal((int)nLivesNum);
+				m_hudNumLives.SetVal(nLivesNum);
 				PlayerPrefs.SetInt("gameLifes", nLivesNum);
 			}
 			else {
@@ -2313,7 +2311,7 @@ public class SceneServer : MonoBehaviour {
 			
 			//check limits and change multiplier level
 			int oldLevel = m_nMultLevel;
-			m_nMultValue = (int)Mathf.Clamp(m_nMultValue, 0, m_nMult5xMax);
+			m_nMultValue = Mathf.Clamp(m_nMultValue, 0, m_nMult5xMax);
 			if(m_nMultValue > m_nMult5xMin) {
 				m_nMultLevel = 5;
 			}
@@ -2363,7 +2361,7 @@ public class SceneServer : MonoBehaviour {
 					if(m_fMultCooldownTTL < 0.0f) m_fMultCooldownTTL = 0.0f;
 				}
 				else {
-					m_nMultValue -= (int)((float)m_fMultCooldownValueMod * Time.deltaTime + 0.5f);
+					m_nMultValue -= (int)(m_fMultCooldownValueMod * Time.deltaTime + 0.5f);
 					m_nMultValue -= (int)((float)m_nMultValue * m_fMultCooldownPercMod * Time.deltaTime + 0.5f);
 				}
 			}
@@ -2800,8 +2798,7 @@ public class SceneServer : MonoBehaviour {
 	}
 	
 	IEnumerator UpdateHiScoreC() {
-		int nMode = 0;
-		nMode = (int)m_GameMode;
+		int nMode = (int)m_GameMode;
 
 		int ok = 10;
 		#if UNITY_IPHONE

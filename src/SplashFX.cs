@@ -111,7 +111,7 @@ public class SplashFX : MonoBehaviour {
 		PlayerPrefs.SetFloat("option3DEyesDist",2.0f);
 		PlayerPrefs.SetFloat("option3DTargetDist",7.0f);
 		PlayerPrefs.SetInt("gameLifes",0);
-		PlayerPrefs.SetInt("gameMode",0);
+		PlayerPrefs.SetInt("gameMode",(int)Game_Mode.ArcadeHard);
 		PlayerPrefs.SetInt("gameActivePhase",0);
 		PlayerPrefs.SetInt("startLevel",0);
 		PlayerPrefs.SetInt("optionRanking",1);

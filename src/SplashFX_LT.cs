@@ -104,25 +104,24 @@ public class SplashFX_LT : MonoBehaviour {
 	
 	void LateUpdate()
 	{
-		// The local named Time hides the Time class, so the class needs its full name here.
-		float 	Time		=	UnityEngine.Time.time		-	m_TimeStart;
+		float 	fTime		=	Time.time		-	m_TimeStart;
 		Color	color		=	guiTexture.color;
 		
-		if(Time	<=	1.0f)
+		if(fTime	<=	1.0f)
 		{
 			// Multiplying Color.gray scales all four channels, so at 1 s the color is (0.5, 0.5,
 			// 0.5, 1). Between 1 and 3 s it is left unchanged.
-			color	= Color.gray * Time;
+			color	= Color.gray * fTime;
 		}
-		else if(Time >= 4.0f)
+		else if(fTime >= 4.0f)
 		{
 			m_Loading.active			= true;
 			Device.m_instance.ActivateAds();
 			StartCoroutine("LoadMenu");
 		}
-		else if(Time > 3.0f)
+		else if(fTime > 3.0f)
 		{
-			color	= Color.gray * (4.0f - Time);
+			color	= Color.gray * (4.0f - fTime);
 		}
 	
 		guiTexture.color   =   color;
@@ -140,7 +139,7 @@ public class SplashFX_LT : MonoBehaviour {
 		PlayerPrefs.SetFloat("option3DEyesDist",2.6f);
 		PlayerPrefs.SetFloat("option3DTargetDist",16.0f);
 		PlayerPrefs.SetInt("gameLifes",0);
-		PlayerPrefs.SetInt("gameMode",0);
+		PlayerPrefs.SetInt("gameMode",(int)Game_Mode.ArcadeHard);
 		PlayerPrefs.SetInt("gameActivePhase",0);
 		PlayerPrefs.SetInt("startLevel",0);
 		PlayerPrefs.SetInt("optionRanking",1);

@@ -37,49 +37,49 @@ public class StatsFX : MonoBehaviour {
 	{
 		m_bContinuePressed	=	false;
 		
-		m_guiContinue	=	(GUIText)transform.Find("Continue").guiText;
+		m_guiContinue	=	transform.Find("Continue").guiText;
 		m_guiContinue.enabled		=	false;
 		
-		m_guiScore		=	(GUIText)transform.Find("LevelScore").guiText;
-		m_guiScoreV		=	(GUIText)transform.Find("LevelScoreVal").guiText;
+		m_guiScore		=	transform.Find("LevelScore").guiText;
+		m_guiScoreV		=	transform.Find("LevelScoreVal").guiText;
 		
 		m_guiScore.enabled		=	false;
 		m_guiScoreV.enabled		=	false;
 		
-		m_guiLives		=	(GUIText)transform.Find("LivesBonus").guiText;
-		m_guiLivesC		=	(GUIText)transform.Find("LivesBonusCal").guiText;
-		m_guiLivesScore	=	(GUIText)transform.Find("LivesBonusVal").guiText;
+		m_guiLives		=	transform.Find("LivesBonus").guiText;
+		m_guiLivesC		=	transform.Find("LivesBonusCal").guiText;
+		m_guiLivesScore	=	transform.Find("LivesBonusVal").guiText;
 
 		m_guiLives.enabled		=	false;
 		m_guiLivesC.enabled		=	false;
 		m_guiLivesScore.enabled		=	false;	
 		
-		m_guiNukes		=	(GUIText)transform.Find("NukesBonus").guiText;
-		m_guiNukesC		=	(GUIText)transform.Find("NukesBonusCal").guiText;
-		m_guiNukesScore	=	(GUIText)transform.Find("NukesBonusVal").guiText;
+		m_guiNukes		=	transform.Find("NukesBonus").guiText;
+		m_guiNukesC		=	transform.Find("NukesBonusCal").guiText;
+		m_guiNukesScore	=	transform.Find("NukesBonusVal").guiText;
 
 		m_guiNukes.enabled			=	false;
 		m_guiNukesC.enabled			=	false;
 		m_guiNukesScore.enabled		=	false;
 		
-		m_guiRatio		=	(GUIText)transform.Find("RatioBonus").guiText;
-		m_guiRatioC		=	(GUIText)transform.Find("RatioBonusCal").guiText;
-		m_guiRatioScore	=	(GUIText)transform.Find("RatioBonusVal").guiText;
+		m_guiRatio		=	transform.Find("RatioBonus").guiText;
+		m_guiRatioC		=	transform.Find("RatioBonusCal").guiText;
+		m_guiRatioScore	=	transform.Find("RatioBonusVal").guiText;
 		
 		m_guiRatio.enabled			=	false;
 		m_guiRatioC.enabled			=	false;
 		m_guiRatioScore.enabled		=	false;
 		
-		m_guiTime		=	(GUIText)transform.Find("TimeBonus").guiText;
-		m_guiTimeC		=	(GUIText)transform.Find("TimeBonusCal").guiText;
-		m_guiTimeScore	=	(GUIText)transform.Find("TimeBonusVal").guiText;
+		m_guiTime		=	transform.Find("TimeBonus").guiText;
+		m_guiTimeC		=	transform.Find("TimeBonusCal").guiText;
+		m_guiTimeScore	=	transform.Find("TimeBonusVal").guiText;
 		
 		m_guiTime.enabled			=	false;
 		m_guiTimeC.enabled			=	false;
 		m_guiTimeScore.enabled		=	false;	
 		
-		m_guiTotalScore	=	(GUIText)transform.Find("Sum").guiText;
-		m_guiTotalScoreV	=	(GUIText)transform.Find("SumVal").guiText;
+		m_guiTotalScore	=	transform.Find("Sum").guiText;
+		m_guiTotalScoreV	=	transform.Find("SumVal").guiText;
 		
 		m_guiTotalScore.enabled	=	false;
 		m_guiTotalScoreV.enabled	=	false;

@@ -71,14 +71,14 @@ public class TitleFX : MonoBehaviour {
 			m_colorTouch	=	m_Layers[1].renderer.material.color;
 			
 			// Get the time after enabling the GameScreen
-			float Time	=	(float)(UnityEngine.Time.time	-	m_fTimeEnable);
+			float fTime	=	(float)(Time.time	-	m_fTimeEnable);
 			
 			// Set alpha color
-			m_colorTouch.a	=	Mathf.Sin(Time * 3.1415927f * 0.4f);
+			m_colorTouch.a	=	Mathf.Sin(fTime * Mathf.PI * 0.4f);
 			m_colorTouch.a	=	Mathf.Clamp(m_colorTouch.a + 0.5f, 0.0f, 1.0f);
 			
 			// Set alpha color bloom			
-			m_colorBloom.a	=	Mathf.Sin(Time * 3.1415927f * 0.25f);
+			m_colorBloom.a	=	Mathf.Sin(fTime * Mathf.PI * 0.25f);
 			m_colorBloom.a	=	Mathf.Clamp(m_colorBloom.a + 0.5f, 0.02f, 1.0f);
 			
 			// Set alpha color title
