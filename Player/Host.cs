@@ -86,9 +86,8 @@ public sealed class Host
 	static List<KeyValuePair<string, Vector2>> Buttons()
 	{
 		List<KeyValuePair<string, Vector2>> found = new List<KeyValuePair<string, Vector2>>();
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Collider)))
+		foreach (Collider c in UnityEngine.Object.FindObjectsOfType(typeof(Collider)))
 		{
-			Collider c = (Collider)o;
 			if (!c.enabled || c.rigidbody) continue;
 			Camera cam = CameraFor(c.gameObject.layer);
 			if (cam == null) continue;
@@ -105,9 +104,8 @@ public sealed class Host
 	static Camera CameraFor(int layer)
 	{
 		Camera best = null;
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Camera)))
+		foreach (Camera cam in UnityEngine.Object.FindObjectsOfType(typeof(Camera)))
 		{
-			Camera cam = (Camera)o;
 			if (cam.enabled && (cam.cullingMask & (1 << layer)) != 0 && (best == null || cam.depth > best.depth)) best = cam;
 		}
 		return best;
@@ -115,8 +113,8 @@ public sealed class Host
 
 	static string Label(Transform t)
 	{
-		foreach (Component c in t.GetComponentsInChildren(typeof(TextMesh)))
-			if (!string.IsNullOrEmpty(((TextMesh)c).text)) return ((TextMesh)c).text;
+		foreach (TextMesh m in t.GetComponentsInChildren(typeof(TextMesh)))
+			if (!string.IsNullOrEmpty(m.text)) return m.text;
 		return null;
 	}
 
@@ -136,26 +134,23 @@ public sealed class Host
 	void Screen()
 	{
 		m_out.WriteLine("== frame " + Engine.Frame + " time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " scene " + Application.loadedLevelName);
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(GUITexture)))
+		foreach (GUITexture g in UnityEngine.Object.FindObjectsOfType(typeof(GUITexture)))
 		{
-			GUITexture g = (GUITexture)o;
 			if (g.enabled && g.color.a > 0.004f) m_out.WriteLine("texture " + g.name + (g.texture ? " " + g.texture.name : "") + " alpha " + g.color.a.ToString("0.00", CultureInfo.InvariantCulture));
 		}
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(GUIText)))
+		foreach (GUIText g in UnityEngine.Object.FindObjectsOfType(typeof(GUIText)))
 		{
-			GUIText g = (GUIText)o;
 			if (g.enabled && !string.IsNullOrEmpty(g.text)) m_out.WriteLine("text " + g.name + ": " + g.text);
 		}
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)))
+		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)))
 		{
-			TextMesh t = (TextMesh)o;
 			Renderer r = t.renderer;
 			if ((r == null || r.enabled) && !string.IsNullOrEmpty(t.text)) m_out.WriteLine("text " + t.name + ": " + t.text);
 		}
-		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(HUDNumbers)))
+		foreach (HUDNumbers n in UnityEngine.Object.FindObjectsOfType(typeof(HUDNumbers)))
 		{
-			string digits = Digits((HUDNumbers)o);
-			if (digits != null) m_out.WriteLine("number " + o.name + ": " + digits);
+			string digits = Digits(n);
+			if (digits != null) m_out.WriteLine("number " + n.name + ": " + digits);
 		}
 		foreach (KeyValuePair<string, Vector2> b in Buttons())
 			m_out.WriteLine("button " + b.Key + " at " + Mathf.RoundToInt(b.Value.x) + " " + Mathf.RoundToInt(b.Value.y));

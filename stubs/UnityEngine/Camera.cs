@@ -21,8 +21,8 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (Object o in FindObjectsOfType(typeof(Camera)))
-					if (((Camera)o).enabled && ((Camera)o).CompareTag("MainCamera")) return (Camera)o;
+				foreach (Camera c in FindObjectsOfType(typeof(Camera)))
+					if (c.enabled && c.CompareTag("MainCamera")) return c;
 				return null;
 			}
 		}

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static Action<string, bool> OnLog;
 		public static bool QuitRequested { get; internal set; }
 		public static int Frame { get; private set; }
-		internal static int CurrentScene;
 
 		/// <summary>Adds a scene under the next build index; build makes its objects.</summary>
 		public static void RegisterScene(string name, Action build) { s_scenes.Add(new KeyValuePair<string, Action>(name, build)); }
@@ -46,7 +45,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
 			s_objects.Clear(); s_scripts.Clear(); s_destroy.Clear(); s_scenes.Clear(); Log.Clear();
-			s_pendingLoad = null; s_deferred = 0; Frame = 0; CurrentScene = 0;
+			s_pendingLoad = null; s_deferred = 0; Frame = 0;
 			QuitRequested = false; OnLog = null;
 			Time.Reset();
 			Random.seed = 0;
@@ -193,7 +192,6 @@ namespace UnityEngine
 			if (!additive)
 				foreach (GameObject go in s_objects.ToArray())
 					if (!go.m_destroyed && go.transform.m_parent == null && !go.m_keepOnLoad) DestroyNow(go);
-			CurrentScene = index;
 			BeginDeferred();
 			try { s_scenes[index].Value(); }
 			finally { EndDeferred(); }
@@ -209,7 +207,7 @@ namespace UnityEngine
 			while (Time.BeginFixed())
 			{
 				Each("FixedUpdate");
-				foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody))) ((Rigidbody)o).Move(Time.fixedDeltaTime);
+				foreach (Rigidbody r in Object.FindObjectsOfType(typeof(Rigidbody))) r.Move(Time.fixedDeltaTime);
 				Resume(true);
 				Time.EndFixed();
 			}
@@ -258,8 +256,8 @@ namespace UnityEngine
 		static void Render()
 		{
 			List<Camera> cameras = new List<Camera>();
-			foreach (Object o in Object.FindObjectsOfType(typeof(Camera)))
-				if (((Camera)o).enabled) cameras.Add((Camera)o);
+			foreach (Camera c in Object.FindObjectsOfType(typeof(Camera)))
+				if (c.enabled) cameras.Add(c);
 			cameras.Sort((a, b) => a.depth.CompareTo(b.depth));
 			foreach (Camera cam in cameras)
 			{

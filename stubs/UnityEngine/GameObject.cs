@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal bool m_active = true;
 		internal bool m_keepOnLoad;
 		internal bool m_prefab;
-		internal int m_scene;
 		Transform m_transform;
 
 		public int layer;
@@ -22,7 +21,6 @@ namespace UnityEngine
 		public GameObject(string name)
 		{
 			this.name = name;
-			m_scene = Engine.CurrentScene;
 			m_transform = new Transform();
 			Attach(m_transform);
 			Engine.Register(this);

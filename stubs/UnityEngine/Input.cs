@@ -46,7 +46,6 @@ namespace UnityEngine
 		{
 			iPhoneTouch t = s_touches.Find(x => x.fingerId == finger);
 			if (t == null) { t = new iPhoneTouch { fingerId = finger, tapCount = 1 }; s_touches.Add(t); }
-			t.deltaPosition = phase == iPhoneTouchPhase.Began ? Vector2.zero : position - t.position;
 			t.position = position;
 			t.phase = phase;
 			if (s_touches[0] == t)
@@ -61,7 +60,7 @@ namespace UnityEngine
 		{
 			s_was = new HashSet<string>(s_held);
 			s_touches.RemoveAll(t => t.phase == iPhoneTouchPhase.Ended);
-			foreach (iPhoneTouch t in s_touches) { t.phase = iPhoneTouchPhase.Stationary; t.deltaPosition = Vector2.zero; }
+			foreach (iPhoneTouch t in s_touches) t.phase = iPhoneTouchPhase.Stationary;
 		}
 		internal static void Reset() { s_axes.Clear(); s_held.Clear(); s_was.Clear(); s_touches.Clear(); s_mouse = Vector2.zero; TouchScreenKeyboard.s_current = null; }
 	}
@@ -74,7 +73,6 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public iPhoneTouchPhase phase;
 		public int tapCount;
 	}

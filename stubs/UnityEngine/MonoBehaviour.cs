@@ -29,7 +29,7 @@ namespace UnityEngine
 
 		Coroutine Begin(IEnumerator routine)
 		{
-			Coroutine c = new Coroutine(this, routine);
+			Coroutine c = new Coroutine(routine);
 			if (!gameObject.active)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
@@ -61,7 +61,6 @@ namespace UnityEngine
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal readonly MonoBehaviour m_owner;
 		internal bool m_done;
 		internal int m_lastFrame = Engine.Frame;
 		readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
@@ -69,9 +68,8 @@ namespace UnityEngine
 		float m_resumeTime;
 		bool m_fixed;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+		internal Coroutine(IEnumerator routine)
 		{
-			m_owner = owner;
 			m_stack.Push(routine);
 		}
 

@@ -163,9 +163,8 @@ namespace UnityEngine
 			Ray ray = new Ray(origin, direction);
 			hitInfo = new RaycastHit();
 			bool found = false;
-			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+			foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
 			{
-				Collider c = (Collider)o;
 				RaycastHit hit;
 				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				if (c.Raycast(ray, out hit, distance) && (!found || hit.distance < hitInfo.distance)) { hitInfo = hit; found = true; }

@@ -7,7 +7,6 @@ namespace UnityEngine
 		internal static TouchScreenKeyboard s_current;
 		public string text;
 		public bool active;
-		public bool done;
 
 		public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default, true); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type, bool autocorrection)
@@ -25,7 +24,7 @@ namespace UnityEngine
 			foreach (char ch in typed)
 				s_current.text = ch == '\b' ? (s_current.text.Length > 0 ? s_current.text.Substring(0, s_current.text.Length - 1) : "") : s_current.text + ch;
 		}
-		public static void Close() { if (Current != null) { s_current.active = false; s_current.done = true; } }
+		public static void Close() { if (Current != null) s_current.active = false; }
 	}
 
 	public enum TouchScreenKeyboardType { Default, ASCIICapable }
