@@ -1,7 +1,7 @@
 // The level scenes (build indices 1, 3, 4 and 5), loaded additively over "Loading": the planet,
 // the cameras, the HUD, the pools, the player with the weapons, the unit prefabs and the phases
-// with their waves (jobs.md §0.3). Objects are made in the start order of §0.4: the HUD, then the
-// player, then the scene server.
+// with their waves. Objects are made in the start order: the HUD, then the player, then the scene
+// server.
 using System;
 using UnityEngine;
 
@@ -108,8 +108,8 @@ public static partial class Scenes
 		UnitStaticExplosive mine = UnitPrefab<UnitStaticExplosive>("Mine", 50, 50);
 		mine.gameObject.layer = 12;
 		mine.m_bExplosionDelayed = true; mine.m_fDetonationTimer = 4; mine.m_fExplosionRadius = 6;
-		Unit bomber = UnitPrefab<UnitBomber>("Bomber", 150, 300);
-		((UnitBomber)bomber).m_BombPrefab = mine;
+		UnitBomber bomber = UnitPrefab<UnitBomber>("Bomber", 150, 300);
+		bomber.m_BombPrefab = mine;
 		Powerup[] powerups = { life, nuke, gun, null };
 		UnitAsteroid asteroid = UnitPrefab<UnitAsteroid>("Asteroid", 100, 100);
 		UnitAsteroid asteroidSpr = UnitPrefab<UnitAsteroidSpr>("AsteroidSpr", 100, 100);

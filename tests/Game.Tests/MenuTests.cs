@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>The menu (Menu_LT after the splash): title, name, pages, modes, planets, continue, options, credits, quit.</summary>
 public class MenuTests : IDisposable
 {
-	// No job logs an error or an exception.
+	// No test logs an error or an exception.
 	public void Dispose() { Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Error:") || l.StartsWith("Exception:")); }
 
 	static string[] On(string platform) { return platform == "desktop" ? new[] { "--platform", "desktop" } : new string[0]; }

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6, the rest of play: boost, nukes, powerups, enemies, fences, damage, game over, modes.</summary>
+/// <summary>Play in a level: boost, nukes, powerups, enemies, fences, damage, game over, modes.</summary>
 public class PlayTests
 {
 	static readonly string[] Phone = new string[0];

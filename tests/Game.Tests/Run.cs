@@ -33,5 +33,5 @@ public static class Run
 		return output.ToString();
 	}
 
-	public static string PrefsFile() { return File.ReadAllText(Path.Combine(Prefs, "prefs.txt")); }
+	public static string PrefsFile() { return File.ReadAllText(PlayerPrefs.FilePath); }
 }

@@ -3,7 +3,7 @@ using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 7: the score server stand-in, the upload, the ranking HUD and the highscore tables.</summary>
+/// <summary>Through the score server stand-in: the upload, the ranking HUD and the highscore tables.</summary>
 public class ScoreTests
 {
 	static string Get(ScoreServer server, string page) { return new HttpClient().GetStringAsync(server.Url + "/" + page).Result; }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class LostTypesTests
+public class ScriptTests
 {
 	static readonly string[] Labels = { "PHASE SCORE", "LIVES 2 * 500", "NUKES 1 * 1000", "TIME 30 * 100", "RATIO 87% * 10000", "TOTAL SCORE" };
 
