@@ -214,7 +214,7 @@ public class MenuObject : MonoBehaviour
 	      if( fPos!=m_fScrollPrevPos ) {
 		      float fDelta = fPos-m_fScrollPrevPos;
 		      m_fScrollPrevPos = fPos;
-		      m_fScrollSpeed = fDelta/(Screen.height*0.5f);
+		      m_fScrollSpeed = (fDelta)/(((float)Screen.height)*0.5f);
 	      }
 	    }
       if( m_fScrollSpeed<float.Epsilon || m_fScrollSpeed>-float.Epsilon ) {  

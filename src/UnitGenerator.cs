@@ -102,7 +102,7 @@ public class UnitGenerator : Unit
 				
 				// With n steps of 1/n, RenderBeamLinear_Sphere walks n+1 columns and ends on the
 				// next generator. For example, n=19 gives a step of t=0.0526.
-				m_fOneOverParts = 1.0f/m_nParts;
+				m_fOneOverParts = 1.0f/((float)m_nParts);
 				
 				m_Points = new Vector3[m_nParts];
                 m_Dirs = new Vector3[m_nParts];
@@ -446,7 +446,7 @@ public class UnitGenerator : Unit
 			
 			// With points indexed 0..n-1, the last point lands at t=1. The clamp above keeps the
 			// divisor nonzero.
-			m_fOneOverParts = 1.0f/(m_nParts-1.0f);
+			m_fOneOverParts = 1.0f/((float)m_nParts-1.0f);
 			
 			m_Points = new Vector3[m_nParts];
             m_Dirs = new Vector3[m_nParts];
